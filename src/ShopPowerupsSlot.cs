@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ShopPowerupsSlot : ShopCoinsSlot
+{
+    public Image[] icons;
+}
+
+
+public class ShopPlantsSlot : ShopPowerupsSlot
+{
+    public Image[] icons;
+    public Image soldOut;
+}
