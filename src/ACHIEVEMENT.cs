@@ -1,0 +1,12 @@
+// In AchievementDesc.list order.
+public enum ACHIEVEMENT
+{
+	FIRST_WIN,
+	TEN_LEVELS,
+	FIRST_LOCATION,
+	FIFTY_STARS,
+	TEN_PERFECT,
+	MAX_PLANT,
+	ALL_PLANTS,
+	MORE_DAMAGE
+}

@@ -1,0 +1,8 @@
+public enum BOSS_TYPE
+{
+	DEFAULT,
+	DRACULA,
+	ZOMBOPOLEON,
+	DYSON,
+	KING
+}

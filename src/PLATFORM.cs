@@ -1,0 +1,6 @@
+public enum PLATFORM
+{
+	GOOGLE_PLAY,
+	AMAZON,
+	KINDLE_FIRE
+}
