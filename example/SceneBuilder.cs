@@ -19,6 +19,8 @@ public static class SceneBuilder
 		{ "coinsSprites", 4 }, { "bannerSprites", 5 }, { "toDisable", 4 }, { "icons", 4 }, { "FBMenu.slots", 4 },
 		{ "tabGameObjects", 6 }, { "tabContainers", 6 }, { "scrollRects", 6 }, { "powerupSprites", 6 },
 		{ "BuyPowerupMenu.slots", 2 }, { "ShopCoinsTab.slots", 6 }, { "description", 2 }, { "adsButtons", 3 }, { "shopFreeCoinsTab.slots", 3 },
+		{ "flags", 120 }, { "sprites", 25 }, { "ShopPlantsTab.slots", 9 }, { "ShopPowerupsTab.slots", 7 }, { "ShopPlantsSlot.icons", 2 },
+		{ "plantSprites", 7 }, { "levels", 2 }, { "deals", 2 },
 		{ "achievementSprites", Enum.GetValues(typeof(ACHIEVEMENT)).Length },
 		{ "AchievementsTab.slots", Enum.GetValues(typeof(ACHIEVEMENT)).Length },
 	};
@@ -132,7 +134,7 @@ public static class SceneBuilder
 
 	static object Make(Type t, string name, string field, GameObject parent, int depth)
 	{
-		if (typeof(BaseMenu).IsAssignableFrom(t))
+		if (typeof(BaseMenu).IsAssignableFrom(t) && field != "deals")
 			return _menus.FirstOrDefault(m => m.gameObject.name == field && t.IsInstanceOfType(m))
 				?? _menus.FirstOrDefault(m => m.GetType() == t) ?? _menus.FirstOrDefault(m => t.IsInstanceOfType(m));
 		if (typeof(Sprite) == t || typeof(Texture).IsAssignableFrom(t)) return Activator.CreateInstance(t, true);

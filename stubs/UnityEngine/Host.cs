@@ -128,8 +128,9 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (var go in Roots()) Object.DestroyNow(go);
-			objects.Clear();
+			// Teardown may make objects (a singleton touched in OnDestroy): those go too.
+			for (var roots = Roots(); roots.Count > 0; roots = Roots())
+				foreach (var go in roots) Object.DestroyNow(go);
 			coroutines.Clear();
 			destroyQueue.Clear();
 			layoutQueue.Clear();

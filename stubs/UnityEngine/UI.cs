@@ -99,10 +99,7 @@ namespace UnityEngine.UI
 		public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
 	}
 
-	public class Toggle : Selectable
-	{
-		public bool isOn;
-	}
+	public class Toggle : Selectable { }
 
 	public class Button : Selectable { }
 
