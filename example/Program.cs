@@ -2,8 +2,9 @@
 // SceneBuilder, runs frames and reads commands from standard input:
 //   Type.Method args   calls a public method of the scene's component of that type (or named object), or a static one
 //   Type.field value   sets a public field or property (instance or static), as the Inspector would
-//   frames N | back | alert N | pause | resume
-// After each line it runs a frame and prints the front menu, the popup, their visible texts and the new log lines.
+//   frames N | back | alert N | pause | resume | show (print all the front menu's texts again)
+// After each line it runs a frame and prints the front menu, the popup, their visible texts (the front menu's only
+// when changed) and the new log lines.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +17,9 @@ public static class Example
 {
 	const BindingFlags All = BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance | BindingFlags.FlattenHierarchy;
 	static int _logShown;
+	// The front menu's texts as last printed: only the ones that changed are printed again.
+	static Dictionary<string, string> _shown = new Dictionary<string, string>();
+	static BaseMenu _shownMenu;
 
 	public static void Main()
 	{
@@ -25,16 +29,23 @@ public static class Example
 		Host.Frames(2);
 		Print();
 		string line;
-		while ((line = Console.ReadLine()) != null)
+		while (!Host.quitCalled && (line = Console.ReadLine()) != null)
 		{
 			line = line.Trim();
 			if (line.Length == 0 || line.StartsWith("#")) continue;
 			if (Console.IsInputRedirected) Console.WriteLine("> " + line);
 			try { Run(line); }
-			catch (Exception e) { Console.WriteLine("error: " + (e is TargetInvocationException ? e.InnerException : e)); }
+			catch (Exception e)
+			{
+				if (e is TargetInvocationException) e = e.InnerException;
+				Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message);
+			}
 			Host.Frame();
 			Print();
 		}
+		Host.Quit();
+		PrintLog();
+		if (Host.quitCalled) Console.WriteLine("application quit");
 	}
 
 	static void Run(string line)
@@ -47,6 +58,7 @@ public static class Example
 			case "alert": EtceteraAndroid.PressAlertButton(int.Parse(a[1])); return;
 			case "pause": Host.Pause(true); return;
 			case "resume": Host.Pause(false); return;
+			case "show": _shown.Clear(); return;
 		}
 		int dot = a[0].LastIndexOf('.');
 		if (dot < 0) throw new Exception("unknown command " + a[0]);
@@ -58,17 +70,18 @@ public static class Example
 		{
 			target = Find(name, type);
 			if (target == null && type != null && type.GetProperty("Instance", All) != null) target = type.GetProperty("Instance", All).GetValue(null);
-			if (target == null) throw new Exception("no " + name + " in the scene");
-			type = target.GetType();
+			if (target == null && type == null) throw new Exception("no " + name + " in the scene");
+			if (target != null) type = target.GetType();
 		}
 		MethodInfo m = type.GetMethods(All).Where(x => x.Name == member && x.GetParameters().Length >= args.Length
 			&& x.GetParameters().Skip(args.Length).All(p => p.IsOptional)).OrderBy(x => x.GetParameters().Length).FirstOrDefault();
 		if (m != null)
 		{
+			if (!m.IsStatic && target == null) throw new Exception("no " + name + " in the scene");
 			ParameterInfo[] ps = m.GetParameters();
 			object[] values = ps.Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
 			object r = m.Invoke(m.IsStatic ? null : target, values);
-			if (m.ReturnType != typeof(void)) Console.WriteLine("= " + r);
+			if (r != null && (r is string || r.GetType().IsPrimitive || r.GetType().IsEnum)) Console.WriteLine("= " + r);
 			return;
 		}
 		FieldInfo f = type.GetField(member, All);
@@ -76,6 +89,7 @@ public static class Example
 		if (f == null && pr == null) throw new Exception(type.Name + " has no public " + member);
 		Type t = f != null ? f.FieldType : pr.PropertyType;
 		bool isStatic = f != null ? f.IsStatic : pr.GetGetMethod().IsStatic;
+		if (!isStatic && target == null) throw new Exception("no " + name + " in the scene");
 		if (args.Length > 0)
 		{
 			if (f != null) f.SetValue(isStatic ? null : target, Parse(args[0], t));
@@ -123,19 +137,30 @@ public static class Example
 
 	static void Print()
 	{
-		Show("menu", BaseMenu.activeMenu);
-		Show("popup", BaseMenu.activePopupMenu);
+		if (BaseMenu.activeMenu != _shownMenu) _shown.Clear();
+		_shownMenu = BaseMenu.activeMenu;
+		Show("menu", BaseMenu.activeMenu, _shown);
+		Show("popup", BaseMenu.activePopupMenu, new Dictionary<string, string>());
 		if (EtceteraAndroid.pendingAlert != null) Console.WriteLine("alert: " + EtceteraAndroid.pendingAlert);
-		for (; _logShown < Host.log.Count; _logShown++) Console.WriteLine("log: " + Host.log[_logShown]);
-		if (_logShown > Host.log.Count) _logShown = Host.log.Count;
+		PrintLog();
 	}
 
-	static void Show(string what, BaseMenu menu)
+	static void PrintLog()
+	{
+		for (; _logShown < Host.log.Count; _logShown++) Console.WriteLine("log: " + Host.log[_logShown]);
+	}
+
+	static void Show(string what, BaseMenu menu, Dictionary<string, string> shown)
 	{
 		if (menu == null) return;
 		Console.WriteLine(what + ": " + menu.GetType().Name + (string.Equals(menu.gameObject.name, menu.GetType().Name, StringComparison.OrdinalIgnoreCase) ? "" : " (" + menu.gameObject.name + ")"));
 		foreach (Text text in menu.GetComponentsInChildren<Text>(false))
-			if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  " + PathOf(text.transform, menu.transform) + ": " + text.text.Replace("\n", " / "));
+		{
+			string path = PathOf(text.transform, menu.transform), old;
+			if (text.text == "" || shown.TryGetValue(path, out old) && old == text.text) continue;
+			shown[path] = text.text;
+			Console.WriteLine("  " + path + ": " + text.text.Replace("\n", " / "));
+		}
 	}
 
 	static string PathOf(Transform t, Transform top)

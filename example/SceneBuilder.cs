@@ -24,8 +24,8 @@ public static class SceneBuilder
 		{ "achievementSprites", Enum.GetValues(typeof(ACHIEVEMENT)).Length },
 		{ "AchievementsTab.slots", Enum.GetValues(typeof(ACHIEVEMENT)).Length },
 	};
-	// Badges whose parent the code shows and hides, so they sit on an object of their own.
-	static readonly string[] Badged = { "shopCount", "powerupCount", "upgradeCount", "saleCount", "buttonIcons" };
+	// Objects whose parent the code shows, hides or reorders, so they sit on an object of their own.
+	static readonly string[] Boxed = { "shopCount", "powerupCount", "upgradeCount", "saleCount", "buttonIcons", "friendAvatars" };
 	static readonly Type[] Popups = { typeof(WaitMenu), typeof(SuccessMenu), typeof(HotDealMenu), typeof(BuyPowerupMenu),
 		typeof(AdditionalLifeMenu), typeof(AchievementsNewWindow), typeof(TempUpgradeMenu), typeof(ExitMenu), typeof(BriefingMenu) };
 
@@ -66,6 +66,7 @@ public static class SceneBuilder
 		shop.shopCoinsTab.startIndex = SHOP_ITEM.COINS_10;
 		Component[] tabs = { shop.shopPlantsTab, shop.shopPowerupsTab, shop.shopCoinsTab, shop.shopMedalsTab, shop.shopFreeCoinsTab, shop.shopSalesTab };
 		for (int i = 0; i < tabs.Length; i++) shop.tabGameObjects[i].list = new[] { tabs[i].gameObject, shop.scrollRects[i].gameObject };
+		shop.OpenTab(0);
 		foreach (WinLoseMenu wl in _menus.OfType<WinLoseMenu>()) Child(wl.hint, "arrow");
 		foreach (AchievementsMenu am in _menus.OfType<AchievementsMenu>())
 		{
@@ -138,7 +139,7 @@ public static class SceneBuilder
 			return _menus.FirstOrDefault(m => m.gameObject.name == field && t.IsInstanceOfType(m))
 				?? _menus.FirstOrDefault(m => m.GetType() == t) ?? _menus.FirstOrDefault(m => t.IsInstanceOfType(m));
 		if (typeof(Sprite) == t || typeof(Texture).IsAssignableFrom(t)) return Activator.CreateInstance(t, true);
-		if (Badged.Contains(field)) parent = Child(parent, name + "Badge");
+		if (Boxed.Contains(field)) parent = Child(parent, name + "Box");
 		GameObject go = Child(parent, name);
 		if (t == typeof(GameObject)) return go;
 		if (typeof(Transform).IsAssignableFrom(t)) return go.transform;

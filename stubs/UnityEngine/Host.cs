@@ -144,7 +144,6 @@ namespace UnityEngine
 			reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			deltaTime = 0.05f;
 			Time.time = 0;
-			Time.frameCount = 0;
 			Time.timeScale = 1;
 		}
 	}
