@@ -68,6 +68,13 @@ public static class SceneBuilder
 		for (int i = 0; i < tabs.Length; i++) shop.tabGameObjects[i].list = new[] { tabs[i].gameObject, shop.scrollRects[i].gameObject };
 		shop.OpenTab(0);
 		foreach (WinLoseMenu wl in _menus.OfType<WinLoseMenu>()) Child(wl.hint, "arrow");
+		// Each level button has its own place on the map: 30 a row, one row per location.
+		foreach (LevelSelectMenu map in _menus.OfType<LevelSelectMenu>())
+			for (int i = 0; i < map.buttons.Length; i++)
+			{
+				RectTransform r = map.buttons[i].GetComponent<RectTransform>();
+				r.anchorMin = r.anchorMax = new Vector2((i % 30 + 0.5f) / 30, (i / 30 + 0.5f) / 4);
+			}
 		foreach (AchievementsMenu am in _menus.OfType<AchievementsMenu>())
 		{
 			for (int i = 1; i < 3; i++) Child(am.adsButtons[i], "counter").AddComponent<Text>().text = "Videos\n000";
