@@ -87,7 +87,8 @@ public static class Upgrade
 	// Gives lives back (friends invited). The callers never say what the bool means; it is not used.
 	public static void UnSpendLife(int count, bool notUsed)
 	{
-		maxLifesTime = maxLifesTime.AddMinutes(-count * CONST.LIFE_TIME);
+		if (maxLifesTime > DateTime.UtcNow)
+			maxLifesTime = maxLifesTime.AddMinutes(-count * CONST.LIFE_TIME);
 	}
 
 	public static void SetMaxLifes()
