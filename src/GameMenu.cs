@@ -17,4 +17,9 @@ public class GameMenu : BaseMenu
 		winLoseMenu.Setup(win ? GameLogic.points : 0, GameLogic.coins, GameLogic.newHighScore);
 		winLoseMenu.OpenWithBack(this);
 	}
+
+	// The level is the whole scene: back does not close it.
+	public override void ClickBackButton()
+	{
+	}
 }

@@ -1,6 +1,7 @@
 // Stands in for the game's own server: keeps each player's scores and invites and answers the game's
 // `cmd` requests; refuses every purchase validation. The game reaches it through the http_proxy setting,
-// so it listens on 127.0.0.1 and answers proxy-form requests ("POST http://host/path") for any host, by path.
+// so it listens on 127.0.0.1 and answers proxy-form requests ("POST http://host/path") for any host: the
+// validation by its path, any other request by its `cmd` field.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -15,24 +16,18 @@ using Newtonsoft.Json.Linq;
 
 public class GameServer
 {
-	public const string GamePath = "/pvz.php", ValidatePath = "/validate.php";
+	public const string ValidatePath = "/validate.php";
 	// path -> answer to the request's form; a test may put its own handler on a path
-	public readonly Dictionary<string, Func<NameValueCollection, string>> paths;
+	public readonly Dictionary<string, Func<NameValueCollection, string>> paths =
+		new Dictionary<string, Func<NameValueCollection, string>> { { ValidatePath, f => "NOT PAID" } };
 	readonly Dictionary<long, Dictionary<string, int>> scores = new Dictionary<long, Dictionary<string, int>>();
 	readonly Dictionary<long, HashSet<long>> invited = new Dictionary<long, HashSet<long>>();
 	TcpListener listener;
-	public int Port { get; private set; }
-
-	public GameServer()
-	{
-		paths = new Dictionary<string, Func<NameValueCollection, string>> { { GamePath, Command }, { ValidatePath, f => "NOT PAID" } };
-	}
 
 	public void Start(int port)
 	{
 		listener = new TcpListener(IPAddress.Loopback, port);
 		listener.Start();
-		Port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		Accept();
 	}
 
@@ -55,7 +50,7 @@ public class GameServer
 		using (var s = c.GetStream())
 		{
 			var r = new StreamReader(s, Encoding.ASCII);
-			var line = (await r.ReadLineAsync() ?? "").Split(' ');
+			var line = (await r.ReadLineAsync()).Split(' ');
 			int length = 0;
 			for (string h; !string.IsNullOrEmpty(h = await r.ReadLineAsync());)
 				if (h.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
@@ -64,13 +59,14 @@ public class GameServer
 			for (int n = 0; n < length;)
 				n += await r.ReadAsync(body, n, length - n);
 			var form = HttpUtility.ParseQueryString(new string(body));
-			var path = line.Length > 1 ? line[1] : "";
-			path = path.Contains("://") ? new Uri(path).AbsolutePath : path.Split('?')[0];
+			var path = new Uri(line[1]).AbsolutePath;
 			Func<NameValueCollection, string> answer;
 			string text = null;
 			lock (scores)
 				if (paths.TryGetValue(path, out answer))
 					text = answer(form);
+				else if (form["cmd"] != null)
+					text = Command(form);
 			Console.WriteLine("GameServer: " + string.Join(" ", line.Take(2)) + " " + HttpUtility.UrlDecode(new string(body)) + " -> " + (text ?? "404"));
 			var bytes = Encoding.UTF8.GetBytes(text ?? "");
 			var head = Encoding.ASCII.GetBytes((text == null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK") +
@@ -103,7 +99,7 @@ public class GameServer
 
 	public static void Main(string[] args)
 	{
-		var port = int.Parse(args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8088");
+		var port = int.Parse(args.Length > 0 ? args[0] : "8088");
 		new GameServer().Start(port);
 		Console.WriteLine("GameServer on 127.0.0.1:" + port + "; start the game with http_proxy=http://127.0.0.1:" + port + ". Ctrl+C stops it.");
 		System.Threading.Thread.Sleep(-1);

@@ -1,6 +1,6 @@
 // Stands in for the Amazon IAP plugin (AmazonIAP, AmazonIAPManager, AmazonItem, AmazonReceipt).
 // Every sku is available and nothing is paid: every purchase fails. Answers come on a later frame.
-#pragma warning disable 67 // success events: only tests raise them (by reflection)
+#pragma warning disable 67 // events never sent here: only tests raise the success ones (by reflection)
 using System;
 using System.Collections.Generic;
 using System.Linq;

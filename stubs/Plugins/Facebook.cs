@@ -20,7 +20,7 @@ public class SocialAccount
 	public List<string> permissions = new List<string>();
 
 	// The account in the file, or null when there is no file.
-	public static SocialAccount Load()
+	internal static SocialAccount Load()
 	{
 		var p = path ?? Environment.GetEnvironmentVariable("SOCIAL_ACCOUNT");
 		return p != null && File.Exists(p) ? JsonConvert.DeserializeObject<SocialAccount>(File.ReadAllText(p)) : null;
@@ -109,7 +109,7 @@ public static class FacebookAndroid
 	public static void showDialog(string dialogType, Dictionary<string, string> options)
 	{
 		var a = account;
-		if (a == null || dialogType != "apprequests")
+		if (a == null)
 			FacebookManager.DialogAnswer("dialog " + dialogType + " failed: not signed in", null);
 		else
 			FacebookManager.DialogAnswer(null, "fbconnect://success?request=" + ++requestCount
@@ -148,7 +148,7 @@ public class Facebook
 			var page = path.Substring(LikesPath.Length);
 			answer = new { data = a.likes.Contains(page) ? new[] { new { id = page } } : new object[0] };
 		}
-		else if (path == "v2.2/me/feed" && verb == HTTPVerb.POST)
+		else if (path == "v2.2/me/feed")
 		{
 			posts.Add(parameters);
 			answer = new { id = a.id + "_" + posts.Count };

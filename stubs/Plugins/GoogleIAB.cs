@@ -1,14 +1,14 @@
 // Stands in for Prime31's Google IAB plugin (GoogleIAB, GoogleIABManager, GooglePurchase, GoogleSkuInfo).
 // Billing is supported, the inventory is empty and nothing is paid: every purchase and consume fails.
 // Each answer is an event on a later frame, as the store's are.
-#pragma warning disable 67 // success events: only tests raise them (by reflection)
+#pragma warning disable 67 // events never sent here: only tests raise the success ones (by reflection)
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public class GooglePurchase
 {
-	public enum GooglePurchaseState { Purchased, Canceled }
+	public enum GooglePurchaseState { Purchased }
 	public string productId;
 	public GooglePurchaseState purchaseState;
 	public string originalJson;
@@ -32,13 +32,7 @@ public static class GoogleIABManager
 	public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
 	public static event Action<string> consumePurchaseFailedEvent;
 
-	internal static void Init(string key) => Host.Later(() =>
-	{
-		if (string.IsNullOrEmpty(key))
-			billingNotSupportedEvent?.Invoke("no public key");
-		else
-			billingSupportedEvent?.Invoke();
-	});
+	internal static void Init() => Host.Later(() => billingSupportedEvent?.Invoke());
 	internal static void Inventory() =>
 		Host.Later(() => queryInventorySucceededEvent?.Invoke(new List<GooglePurchase>(), new List<GoogleSkuInfo>()));
 	internal static void PurchaseFailed(string sku) =>
@@ -49,7 +43,7 @@ public static class GoogleIABManager
 
 public static class GoogleIAB
 {
-	public static void init(string publicKey) => GoogleIABManager.Init(publicKey);
+	public static void init(string publicKey) => GoogleIABManager.Init();
 	public static void setAutoVerifySignatures(bool shouldVerify) { } // nothing is verified here
 	public static void queryInventory(string[] skus) => GoogleIABManager.Inventory();
 	public static void purchaseProduct(string sku) => GoogleIABManager.PurchaseFailed(sku);

@@ -12,16 +12,10 @@ namespace Prime31
 	{
 		public string message;
 		public P31Error(string message) { this.message = message; }
-		public override string ToString() => message;
 	}
 
-	// Decoded JSON object/array; ToString() prints it as JSON.
-	public class JsonObject : Dictionary<string, object>
-	{
-		public override string ToString() => JsonConvert.SerializeObject(this);
-	}
-
-	public class JsonArray : List<object>
+	// A decoded JSON object; ToString() prints it as JSON.
+	class JsonObject : Dictionary<string, object>
 	{
 		public override string ToString() => JsonConvert.SerializeObject(this);
 	}
@@ -30,7 +24,7 @@ namespace Prime31
 	{
 		public static string encode(object obj) => JsonConvert.SerializeObject(obj);
 
-		// Objects -> JsonObject, arrays -> JsonArray, integers -> long, other numbers -> double,
+		// Objects -> JsonObject, arrays -> List<object>, integers -> long, other numbers -> double,
 		// strings stay strings (no dates); invalid JSON -> null.
 		public static object decode(string json)
 		{
@@ -55,7 +49,7 @@ namespace Prime31
 						d[p.Name] = Convert(p.Value);
 					return d;
 				case JArray a:
-					var l = new JsonArray();
+					var l = new List<object>();
 					foreach (var item in a)
 						l.Add(Convert(item));
 					return l;
@@ -64,14 +58,7 @@ namespace Prime31
 			}
 		}
 
-		// Maps a decoded result (or JSON text) onto T's members by name.
-		public static T decodeObject<T>(object jsonObject)
-		{
-			if (jsonObject is T t)
-				return t;
-			if (jsonObject is string s)
-				return JsonConvert.DeserializeObject<T>(s);
-			return JToken.FromObject(jsonObject).ToObject<T>();
-		}
+		// Maps a decoded result onto T's members by name.
+		public static T decodeObject<T>(object jsonObject) => JToken.FromObject(jsonObject).ToObject<T>();
 	}
 }

@@ -43,20 +43,18 @@ public static class TwitterAndroid
 
 	public static void showLoginDialog(bool useExternalBrowser) => TwitterManager.LoginAnswer(user);
 
-	public static void postStatusUpdate(string status, byte[] image)
-	{
-		if (isLoggedIn())
-			tweets.Add(status);
-		TwitterManager.RequestAnswer(status, isLoggedIn() ? null : "not logged in");
-	}
+	public static void postStatusUpdate(string status, byte[] image) => Request(tweets, status, status);
 
-	public static void performRequest(string methodType, string path, Dictionary<string, string> parameters)
+	// The one request the game makes: follow parameters["user_id"].
+	public static void performRequest(string methodType, string path, Dictionary<string, string> parameters) =>
+		Request(follows, parameters["user_id"], path);
+
+	// Signed in: records the item and answers the response; otherwise fails.
+	static void Request(List<string> into, string item, object response)
 	{
-		string error = !isLoggedIn() ? "not logged in"
-			: methodType == "post" && path == "/1.1/friendships/create.json" ? null
-			: "unsupported request " + methodType + " " + path;
-		if (error == null)
-			follows.Add(parameters["user_id"]);
-		TwitterManager.RequestAnswer(path, error);
+		bool signedIn = isLoggedIn();
+		if (signedIn)
+			into.Add(item);
+		TwitterManager.RequestAnswer(response, signedIn ? null : "not logged in");
 	}
 }

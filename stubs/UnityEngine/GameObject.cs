@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 #pragma warning disable SYSLIB0050
@@ -47,7 +48,7 @@ namespace UnityEngine
 		{
 			foreach (var c in g.comps.ToArray())
 			{
-				var b = c as Behaviour;
+				var b = c as MonoBehaviour;
 				if (b == null || b.destroyed) continue;
 				if (!g.activeInHierarchy) Host.coroutines.RemoveAll(r => (object)r.owner == b);
 				else if (!b.awoken) { b.awoken = true; b.Message("Awake"); }
@@ -64,7 +65,7 @@ namespace UnityEngine
 			if (type == typeof(RectTransform)) return ToRect();
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
-			var b = c as Behaviour;
+			var b = c as MonoBehaviour;
 			if (b != null && activeInHierarchy) { b.awoken = true; b.Message("Awake"); b.Sync(); }
 			return c;
 		}
@@ -79,7 +80,7 @@ namespace UnityEngine
 			comps[0] = rt;
 			if ((object)old.m_Parent != null) old.m_Parent.children[old.m_Parent.children.IndexOf(old)] = rt;
 			foreach (var ch in rt.children) ch.m_Parent = rt;
-			rt.localPosition = old.m_Pos;
+			rt.LocalPos = old.m_Pos;
 			old.destroyed = true;
 			return rt;
 		}
@@ -95,9 +96,7 @@ namespace UnityEngine
 		{
 			var all = new List<Component>();
 			Collect(all, includeInactive);
-			var list = new List<T>();
-			foreach (var c in all) if (c is T) list.Add((T)(object)c);
-			return list.ToArray();
+			return all.OfType<T>().ToArray();
 		}
 		internal void Collect(List<Component> into, bool includeInactive = true)
 		{
@@ -111,12 +110,11 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal Transform m_Parent;
 		[NonSerialized] internal List<Transform> children = new List<Transform>();
-		internal Vector3 m_Pos, m_Euler, m_Scale = Vector3.one;
+		internal Vector3 m_Pos, m_Euler, m_Scale = new Vector3(1, 1, 1);
 
 		internal virtual Vector3 LocalPos { get { return m_Pos; } set { m_Pos = value; } }
-		public Vector3 localPosition { get { return LocalPos; } set { LocalPos = value; } }
 		public Vector3 localScale { get { return m_Scale; } set { m_Scale = value; } }
-		public Vector3 lossyScale { get { return (object)m_Parent == null ? m_Scale : Mul(m_Parent.lossyScale, m_Scale); } }
+		Vector3 lossyScale { get { return (object)m_Parent == null ? m_Scale : Mul(m_Parent.lossyScale, m_Scale); } }
 
 		// Rotations are kept as Euler angles; a child's world angles are its parent's plus its own.
 		public Vector3 eulerAngles
@@ -134,8 +132,8 @@ namespace UnityEngine
 			get { return (object)m_Parent == null ? LocalPos : m_Parent.TransformPoint(LocalPos); }
 			set { LocalPos = (object)m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
 		}
-		public Vector3 TransformPoint(Vector3 p) { return position + Rotate(eulerAngles, Mul(lossyScale, p), false); }
-		public Vector3 InverseTransformPoint(Vector3 p)
+		Vector3 TransformPoint(Vector3 p) { return position + Rotate(eulerAngles, Mul(lossyScale, p), false); }
+		Vector3 InverseTransformPoint(Vector3 p)
 		{
 			var s = lossyScale;
 			var v = Rotate(eulerAngles, p - position, true);
@@ -212,7 +210,6 @@ namespace UnityEngine
 			var r = p as RectTransform;
 			return (object)r != null ? r.size : new Vector2(Screen.width, Screen.height);
 		}
-		public Rect rect { get { var s = size; return new Rect(-s.x / 2, -s.y / 2, s.x, s.y); } }
 		internal Vector2 size
 		{
 			get
@@ -246,7 +243,7 @@ namespace UnityEngine
 
 		void Changed(Vector2 old)
 		{
-			if (old == size) return;
+			if (old.Equals(size)) return;
 			foreach (var c in go.comps.ToArray())
 			{
 				var ui = c as EventSystems.UIBehaviour;

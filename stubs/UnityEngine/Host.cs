@@ -24,7 +24,6 @@ namespace UnityEngine
 		static List<Action> later = new List<Action>();
 		static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static string pendingScene;
-		internal static AsyncOperation pendingLoad;
 		static bool backPending, tapPending;
 		internal static bool backDown;
 		internal static Touch[] touches = new Touch[0];
@@ -65,14 +64,13 @@ namespace UnityEngine
 				var name = pendingScene;
 				pendingScene = null;
 				LoadScene(name);
-				pendingLoad.isDone = true;
 			}
 			var dead = destroyQueue.ToArray();
 			destroyQueue.Clear();
 			foreach (var o in dead) Object.DestroyNow(o);
 			backDown = false;
 			touches = new Touch[0];
-			Time.time += Time.deltaTime;
+			Time.fixedTime += Time.deltaTime;
 		}
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 		public static void Later(Action a) { later.Add(a); }
@@ -96,7 +94,7 @@ namespace UnityEngine
 		// A finger touches the screen: one touch in phase Began during the next frame.
 		public static void Tap() { tapPending = true; }
 
-		public static IEnumerable<GameObject> Visible()
+		static List<GameObject> Visible()
 		{
 			var list = new List<GameObject>();
 			foreach (var go in Roots()) Walk(go, list);
@@ -143,7 +141,7 @@ namespace UnityEngine
 			touches = new Touch[0];
 			reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			deltaTime = 0.05f;
-			Time.time = 0;
+			Time.fixedTime = 0;
 			Time.timeScale = 1;
 		}
 	}
@@ -152,8 +150,7 @@ namespace UnityEngine
 	{
 		public static float timeScale = 1;
 		public static float deltaTime { get { return Host.deltaTime * timeScale; } }
-		public static float time { get; internal set; }
-		public static float fixedTime { get { return time; } }
+		public static float fixedTime { get; internal set; }
 		public static int frameCount { get; internal set; }
 	}
 
@@ -163,7 +160,7 @@ namespace UnityEngine
 		public static int height { get { return 720; } }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began }
 	public struct Touch
 	{
 		public TouchPhase phase { get; internal set; }
@@ -173,11 +170,11 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static int touchCount { get { return Host.touches.Length; } }
-		public static Touch[] touches { get { return (Touch[])Host.touches.Clone(); } }
+		public static Touch[] touches { get { return Host.touches; } }
 		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Escape && Host.backDown; }
 	}
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
@@ -186,18 +183,14 @@ namespace UnityEngine
 		public static void Quit() { Host.quitCalled = true; }
 		public static void OpenURL(string url) { Host.openedUrls.Add(url); }
 		// Loads at the end of the frame: every root object not kept by DontDestroyOnLoad goes, the scene is built.
-		public static AsyncOperation LoadLevelAsync(string levelName)
-		{
-			Host.pendingScene = levelName;
-			return Host.pendingLoad = new AsyncOperation();
-		}
+		public static void LoadLevelAsync(string levelName) { Host.pendingScene = levelName; }
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) { Write(Convert.ToString(message ?? "Null", CultureInfo.InvariantCulture)); }
 		public static void LogError(object message) { Write("Error: " + Convert.ToString(message ?? "Null", CultureInfo.InvariantCulture)); }
-		public static void LogException(Exception e) { Write("Exception: " + e); Console.Error.WriteLine(e); }
+		internal static void LogException(Exception e) { Write("Exception: " + e); Console.Error.WriteLine(e); }
 		static void Write(string line)
 		{
 			Host.log.Add(line);

@@ -11,17 +11,14 @@ namespace UnityEngine
 	{
 		internal Dictionary<string, float> floats = new Dictionary<string, float>();
 		public Vector2 mainTextureOffset { get; set; }
-		public Vector2 mainTextureScale { get; set; }
-		public Material() { mainTextureScale = Vector2.one; }
-		public Material(Material source) { name = source.name; floats = new Dictionary<string, float>(source.floats); mainTextureOffset = source.mainTextureOffset; mainTextureScale = source.mainTextureScale; }
+		public Vector2 mainTextureScale { get; set; } = Vector2.one;
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public float GetFloat(string name) { float v; floats.TryGetValue(name, out v); return v; }
-		internal override Object Copy() { return new Material(this); }
+		internal override Object Copy() { var m = (Material)base.Copy(); m.floats = new Dictionary<string, float>(floats); return m; }
 	}
 
 	public class Renderer : Component
 	{
-		public Material sharedMaterial;
+		Material shared;
 		[NonSerialized] Material instance;
 		// The renderer's own copy of its shared material, made on first use and kept.
 		public Material material
@@ -30,8 +27,8 @@ namespace UnityEngine
 			{
 				if ((object)instance == null)
 				{
-					instance = (object)sharedMaterial != null ? new Material(sharedMaterial) : new Material();
-					sharedMaterial = instance;
+					instance = (object)shared != null ? (Material)shared.Copy() : new Material();
+					shared = instance;
 				}
 				return instance;
 			}
@@ -63,42 +60,27 @@ namespace UnityEngine
 		}
 	}
 
-	public class Texture : Object
-	{
-		public int width { get; protected set; }
-		public int height { get; protected set; }
-	}
+	public class Texture : Object { }
 
+	// Holds the image's bytes as loaded (never changed in place, so copies may share them).
 	public class Texture2D : Texture
 	{
 		internal byte[] data = new byte[0];
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		internal Texture2D() : this(8, 8) { }
-		// Takes the image's size from a PNG header; anything else becomes Unity's 8x8 placeholder.
-		internal void LoadImage(byte[] bytes)
-		{
-			data = (byte[])bytes.Clone();
-			bool png = bytes.Length >= 24 && bytes[1] == 'P' && bytes[2] == 'N' && bytes[3] == 'G';
-			width = png ? BigEndian(bytes, 16) : 8;
-			height = png ? BigEndian(bytes, 20) : 8;
-		}
-		static int BigEndian(byte[] b, int i) { return b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3]; }
-		internal override Object Copy() { var t = (Texture2D)base.Copy(); t.data = (byte[])data.Clone(); return t; }
 	}
 
 	public class Sprite : Object { }
-	public class Camera : Behaviour { }
+	public class Camera : Component { }
 
-	public class AudioSource : Behaviour
+	public class AudioSource : Component
 	{
-		public bool isPlaying { get; private set; }
+		internal bool isPlaying;
 		public void Play() { isPlaying = true; }
 	}
 
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-		public int particleCount { get; private set; }
+		internal bool isPlaying;
+		internal int particleCount;
 		public void Play() { isPlaying = true; particleCount++; }
 		public void Stop() { isPlaying = false; }
 		public void Clear() { particleCount = 0; }
@@ -112,24 +94,19 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationState
 	{
-		public string name;
-		public AnimationClip clip;
+		internal string name;
+		internal AnimationClip clip;
 		public float speed = 1, time;
 		public float length { get { return clip.length; } }
 	}
 
 	// Plays its first clip; iterating gives one AnimationState per clip.
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Component, IEnumerable
 	{
-		public List<AnimationState> states = new List<AnimationState>();
-		public bool isPlaying { get; private set; }
+		List<AnimationState> states = new List<AnimationState>();
+		internal bool isPlaying;
 		public void AddClip(AnimationClip clip, string newName) { states.Add(new AnimationState { name = newName, clip = clip }); }
-		public bool Play()
-		{
-			if (states.Count == 0) return false;
-			isPlaying = true;
-			return true;
-		}
+		public void Play() { isPlaying = states.Count > 0; }
 		public void Rewind(string name)
 		{
 			foreach (var s in states) if (s.name == name) s.time = 0;
@@ -142,18 +119,14 @@ namespace UnityEngine
 		public AnimationClip clip { get; internal set; }
 	}
 
-	// One layer playing one clip (a 1-second one unless set); Update moves its time by deltaTime * speed.
-	public class Animator : Behaviour
+	// One layer playing one 1-second clip; Update moves its time by deltaTime * speed.
+	public class Animator : Component
 	{
-		public AnimationClip clip;
+		readonly AnimationClip clip = new AnimationClip { length = 1 };
 		public float speed = 1;
 		public float time { get; private set; }
 		public void Update(float deltaTime) { time += deltaTime * speed; }
-		public AnimationInfo[] GetCurrentAnimationClipState(int layerIndex)
-		{
-			if ((object)clip == null) clip = new AnimationClip { name = "Default", length = 1 };
-			return new[] { new AnimationInfo { clip = clip } };
-		}
+		public AnimationInfo[] GetCurrentAnimationClipState(int layerIndex) { return new[] { new AnimationInfo { clip = clip } }; }
 	}
 
 	public static class Resources

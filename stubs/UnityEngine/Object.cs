@@ -1,5 +1,5 @@
 // Stands in for the Unity engine's object model: Object (fake null, Instantiate, deferred Destroy),
-// Component, Behaviour, MonoBehaviour (messages found by name, coroutines) and the script attributes.
+// Component, MonoBehaviour (messages found by name, coroutines) and the script attributes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,20 +21,17 @@ namespace UnityEngine
 
 		public static bool operator ==(Object a, Object b)
 		{
-			bool an = (object)a == null || a.destroyed, bn = (object)b == null || b.destroyed;
-			if (an || bn) return an && bn && ((object)a == null || (object)b == null || ReferenceEquals(a, b));
+			if ((object)a == null) return (object)b == null || b.destroyed;
+			if ((object)b == null) return a.destroyed;
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		// Components clone their whole GameObject; other objects (textures, materials, meshes) copy themselves.
+		// Components clone their whole GameObject; other objects (textures) copy themselves.
 		public static Object Instantiate(Object original)
 		{
 			var c = original as Component;
 			if (c != null) return (Object)Cloner.Clone(c.gameObject)[c];
-			var go = original as GameObject;
-			if (go != null) return (Object)Cloner.Clone(go)[go];
 			var copy = original.Copy();
 			copy.name = original.name + "(Clone)";
 			return copy;
@@ -42,39 +39,32 @@ namespace UnityEngine
 		internal virtual Object Copy() { var o = (Object)MemberwiseClone(); o.destroyed = false; return o; }
 
 		public static void Destroy(Object obj) { if ((object)obj != null) Host.destroyQueue.Add(obj); }
-		public static void DontDestroyOnLoad(Object target)
-		{
-			var c = target as Component;
-			var go = c != null ? c.gameObject : target as GameObject;
-			if (go != null) go.keep = true;
-		}
+		public static void DontDestroyOnLoad(GameObject target) { target.keep = true; }
 
-		// Destroys at once: OnDisable for the whole subtree, then OnDestroy for awakened behaviours.
+		// Destroys at once: OnDisable for the whole subtree, then OnDestroy for awakened behaviours. Assets
+		// (textures) are only marked.
 		internal static void DestroyNow(Object obj)
 		{
 			var go = obj as GameObject;
-			var comp = obj as Component;
-			if (obj.destroyed || comp is Transform) return;
+			if (go == null) obj.destroyed = true;
+			if (obj.destroyed) return;
 			var comps = new List<Component>();
-			if (go != null) go.Collect(comps);
-			else if (comp != null) comps.Add(comp);
+			go.Collect(comps);
 			foreach (var c in comps)
 			{
-				var b = c as Behaviour;
+				var b = c as MonoBehaviour;
 				if (b == null) continue;
 				Host.coroutines.RemoveAll(r => (object)r.owner == b);
 				if (b.on) { b.on = false; b.Message("OnDisable"); }
 			}
 			foreach (var c in comps)
 			{
-				var b = c as Behaviour;
+				var b = c as MonoBehaviour;
 				if (b != null && b.awoken) b.Message("OnDestroy");
-				c.destroyed = true;
-				if (go != null) { c.go.destroyed = true; Host.objects.Remove(c.go); }
+				c.destroyed = c.go.destroyed = true;
+				Host.objects.Remove(c.go);
 			}
-			if (go != null) go.transform.SetParentRaw(null);
-			else if (comp != null) comp.go.comps.Remove(comp);
-			obj.destroyed = true;
+			go.transform.SetParentRaw(null);
 		}
 	}
 #pragma warning restore 660, 661
@@ -91,29 +81,22 @@ namespace UnityEngine
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 	}
 
-	public class Behaviour : Component
+	public class MonoBehaviour : Component
 	{
-		bool m_Enabled = true;
 		[NonSerialized] internal bool awoken, on, started;
-		public bool enabled
-		{
-			get { return m_Enabled; }
-			set { if (m_Enabled == value) return; m_Enabled = value; if (awoken) Sync(); }
-		}
-		// Sends OnEnable or OnDisable when "enabled and active in the hierarchy" changes.
+		// Sends OnEnable or OnDisable when "active in the hierarchy" changes (nothing disables a behaviour).
 		internal void Sync()
 		{
-			bool want = m_Enabled && !destroyed && awoken && go.activeInHierarchy;
+			bool want = !destroyed && awoken && go.activeInHierarchy;
 			if (want == on) return;
 			on = want;
 			Message(want ? "OnEnable" : "OnDisable");
 		}
 
 		static readonly Dictionary<Tuple<Type, string>, MethodInfo> methods = new Dictionary<Tuple<Type, string>, MethodInfo>();
-		// Calls the most derived method of that name (any access) that takes the arguments; MonoBehaviours only.
+		// Calls the most derived method of that name (any access) that takes the arguments.
 		internal void Message(string name, params object[] args)
 		{
-			if (!(this is MonoBehaviour)) return;
 			MethodInfo m;
 			var key = Tuple.Create(GetType(), name);
 			if (!methods.TryGetValue(key, out m))
@@ -127,25 +110,18 @@ namespace UnityEngine
 			try { m.Invoke(this, args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
-	}
 
-	public class MonoBehaviour : Behaviour
-	{
 		// Runs the body up to its first yield now; the host resumes it. Refused on an inactive object, as Unity does.
-		public Coroutine StartCoroutine(IEnumerator routine)
+		public void StartCoroutine(IEnumerator routine)
 		{
 			if (!go.activeInHierarchy)
-			{
 				Debug.LogError("Coroutine couldn't be started because the game object '" + go.name + "' is inactive!");
-				return null;
-			}
-			var c = new Coroutine { owner = this, routine = routine };
-			c.Step();
-			return c;
+			else
+				new Coroutine { owner = this, routine = routine }.Step();
 		}
 	}
 
-	public sealed class Coroutine
+	sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
@@ -164,24 +140,21 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public class AsyncOperation : YieldInstruction { public bool isDone { get; internal set; } }
+	public sealed class WaitForEndOfFrame { }
 
 	public abstract class PropertyAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class RangeAttribute : PropertyAttribute
 	{
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+		public RangeAttribute(float min, float max) { }
 	}
 
 	// AddComponent adds the required component first when the object lacks it.
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0;
+		internal Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 	}
 

@@ -2,6 +2,7 @@
 // code imports without using (UnityEngine.Events, UnityEngine.Serialization).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
@@ -11,11 +12,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.Serialization
 {
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class FormerlySerializedAsAttribute : Attribute
-	{
-		public FormerlySerializedAsAttribute(string oldName) { }
-	}
+	public class FormerlySerializedAsAttribute : Attribute { }
 }
 
 namespace UnityEngine.EventSystems
@@ -25,7 +22,7 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnEnable() { }
 		protected virtual void OnDisable() { }
 		protected virtual void OnRectTransformDimensionsChange() { }
-		public virtual bool IsActive() { return enabled && gameObject.activeInHierarchy; }
+		public bool IsActive() { return gameObject.activeInHierarchy; }
 		internal void DimensionsChanged() { if (IsActive()) OnRectTransformDimensionsChange(); }
 	}
 
@@ -34,9 +31,6 @@ namespace UnityEngine.EventSystems
 		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
 		public InputButton button { get; set; }
 	}
-
-	public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
-	public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
 }
 
 namespace UnityEngine.UI
@@ -50,50 +44,44 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : UIBehaviour
 	{
-		Color m_Color = Color.white;
 		Material m_Material;
-		public Color color { get { return m_Color; } set { m_Color = value; } }
-		public RectTransform rectTransform { get { return (RectTransform)transform; } }
+		public Color color { get; set; } = Color.white;
 		// The graphic's own material, made on first use; copies of the object share it, as in Unity.
-		public virtual Material material { get { return (object)m_Material != null ? m_Material : (m_Material = new Material { name = "Default UI Material" }); } }
+		public Material material { get { return (object)m_Material != null ? m_Material : (m_Material = new Material()); } }
 		public virtual bool Raycast(Vector2 sp, Camera eventCamera) { return IsActive(); }
-		// Default: one quad over the rect in the graphic's colour.
+		// Default: one quad over the rect (pivot in the centre) in the graphic's colour.
 		protected virtual void OnFillVBO(List<UIVertex> vbo)
 		{
-			var r = rectTransform.rect;
-			foreach (var p in new[] { new Vector2(r.x, r.y), new Vector2(r.x, r.y + r.height), new Vector2(r.x + r.width, r.y + r.height), new Vector2(r.x + r.width, r.y) })
-				vbo.Add(new UIVertex { position = p, color = m_Color });
+			var s = ((RectTransform)transform).size * 0.5f;
+			foreach (var p in new[] { new Vector3(-s.x, -s.y, 0), new Vector3(-s.x, s.y, 0), new Vector3(s.x, s.y, 0), new Vector3(s.x, -s.y, 0) })
+				vbo.Add(new UIVertex { position = p, color = color });
 		}
 		internal List<UIVertex> Vertices() { var l = new List<UIVertex>(); OnFillVBO(l); return l; }
 	}
 
-	public abstract class MaskableGraphic : Graphic { }
-
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		float m_Fill = 1;
 		public Sprite sprite { get; set; }
 		public float fillAmount { get { return m_Fill; } set { m_Fill = Mathf.Clamp01(value); } }
 	}
 
-	public class RawImage : MaskableGraphic
+	public class RawImage : Graphic
 	{
-		Rect m_UV = new Rect(0, 0, 1, 1);
 		public Texture texture { get; set; }
-		public Rect uvRect { get { return m_UV; } set { m_UV = value; } }
+		public Rect uvRect { get; set; }
 	}
 
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		string m_Text = "";
 		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 	}
 
 	[RequireComponent(typeof(RectTransform))]
-	public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler
+	public class Selectable : UIBehaviour
 	{
-		bool m_Interactable = true;
-		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+		public bool interactable { get; set; } = true;
 		public bool isPointerInside { get; protected set; }
 		public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
 		public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
@@ -106,21 +94,19 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class ScrollRect : UIBehaviour
 	{
-		Vector2 m_Position;
-		public Vector2 normalizedPosition { get { return m_Position; } set { m_Position = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y)); } }
-		public float verticalNormalizedPosition { get { return m_Position.y; } set { normalizedPosition = new Vector2(m_Position.x, value); } }
+		public Vector2 normalizedPosition { get; set; }
+		public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition = new Vector2(normalizedPosition.x, value); } }
 	}
 
-	public interface ILayoutController
+	public interface ILayoutSelfController
 	{
 		void SetLayoutHorizontal();
 		void SetLayoutVertical();
 	}
-	public interface ILayoutSelfController : ILayoutController { }
 
 	// Marked rects are laid out after LateUpdate: every layout controller on the rect gets SetLayoutHorizontal,
 	// then every one gets SetLayoutVertical.
-	public class LayoutRebuilder
+	public static class LayoutRebuilder
 	{
 		public static void MarkLayoutForRebuild(RectTransform rect)
 		{
@@ -128,10 +114,10 @@ namespace UnityEngine.UI
 		}
 		internal static void Rebuild(RectTransform rect)
 		{
-			if (rect == null) return;
-			var controllers = rect.GetComponentsInChildren<ILayoutController>(false);
-			foreach (var c in controllers) if (((Component)c).gameObject == rect.gameObject) c.SetLayoutHorizontal();
-			foreach (var c in controllers) if (((Component)c).gameObject == rect.gameObject) c.SetLayoutVertical();
+			if (rect == null || !rect.gameObject.activeInHierarchy) return;
+			var controllers = rect.gameObject.comps.OfType<ILayoutSelfController>().ToArray();
+			foreach (var c in controllers) c.SetLayoutHorizontal();
+			foreach (var c in controllers) c.SetLayoutVertical();
 		}
 	}
 

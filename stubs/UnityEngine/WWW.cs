@@ -13,7 +13,7 @@ namespace UnityEngine
 	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-		public readonly string url;
+		readonly string url;
 		readonly Task task;
 		volatile bool done;
 		public bool isDone { get { return done; } }
@@ -57,7 +57,7 @@ namespace UnityEngine
 			done = true;
 		}
 
-		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
+		public void LoadImageIntoTexture(Texture2D tex) { tex.data = bytes; }
 	}
 
 	// Fields sent url-encoded, each value in the encoding given (UTF-8 by default).
@@ -77,6 +77,6 @@ namespace UnityEngine
 				else sb.Append('%').Append(b.ToString("X2"));
 			return sb.ToString();
 		}
-		public byte[] data { get { return Encoding.ASCII.GetBytes(body.ToString()); } }
+		internal byte[] data { get { return Encoding.ASCII.GetBytes(body.ToString()); } }
 	}
 }
