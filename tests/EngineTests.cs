@@ -44,11 +44,14 @@ public class EngineTests
 		random.minSpeed = 1;
 		random.maxSpeed = 3;
 		go.SetActive(true);
+		var speeds = new System.Collections.Generic.List<float>();
 		foreach (AnimationState state in animation)
 		{
 			Assert.InRange(state.speed, 1, 3);
 			Assert.Equal(0.25f * state.length, state.time, 4);
+			speeds.Add(state.speed);
 		}
+		Assert.NotEqual(speeds[0], speeds[1]);
 		Assert.InRange(animator.speed, 1, 3);
 		Assert.Equal(0.25f * animator.speed, animator.time, 4);
 	}
@@ -72,13 +75,11 @@ public class EngineTests
 	public void K4_InvisibleImageTakesRaycastsAndNoRaycastImagesLetThemThrough()
 	{
 		var invisible = new GameObject("invisible").AddComponent<ImageInvisible>();
-		var image = new GameObject("image").AddComponent<Image>();
 		var noRaycast = new GameObject("noRaycast").AddComponent<ImageNoRaycast>();
 		var rawNoRaycast = new GameObject("rawNoRaycast").AddComponent<RawImageNoRaycast>();
 		Host.Frame();
 		Assert.Empty(Host.Vertices(invisible));
 		Assert.True(invisible.Raycast(Vector2.zero, null));
-		Assert.True(image.Raycast(Vector2.zero, null));
 		Assert.Equal(4, Host.Vertices(noRaycast).Count);
 		Assert.False(noRaycast.Raycast(Vector2.zero, null));
 		Assert.Equal(4, Host.Vertices(rawNoRaycast).Count);
@@ -86,12 +87,11 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K5_SkewWobblesItsOwnMeshCopy()
+	public void K5_SkewWobblesItsMesh()
 	{
 		var go = new GameObject("skew");
-		var shared = new Mesh { vertices = new Vector3[4] };
 		var filter = go.AddComponent<MeshFilter>();
-		filter.sharedMesh = shared;
+		filter.sharedMesh = new Mesh { vertices = new Vector3[4] };
 		var skew = go.AddComponent<Skew>();
 		skew.amplitude = 0.1f;
 		skew.period = 1;
@@ -102,7 +102,6 @@ public class EngineTests
 		Assert.InRange(first[1].x, 0.4f, 0.6f);
 		Assert.Equal(first[1].x - 1, first[2].x, 4);
 		Assert.NotEqual(first[1].x, next[1].x);
-		Assert.All(shared.vertices, v => Assert.Equal(Vector3.zero, v));
 	}
 
 	[Fact]

@@ -101,6 +101,7 @@ public class JobTests : IDisposable
 		Assert.False(map.locationLocks[1].dark.gameObject.activeSelf);
 		Assert.IsType<BriefingMenu>(BaseMenu.activePopupMenu);
 		Assert.Equal("Level 31", Menu<BriefingMenu>().caption.text);
+		Assert.Equal(30, GameLogic.levelLocationNumber);
 	}
 
 	[Fact]
@@ -120,17 +121,19 @@ public class JobTests : IDisposable
 		Assert.False(Upgrade.WasLocationUnlocked(1));
 
 		wait.Answer(false);
-		Upgrade.AddCoins(5500);
 		map.OpenLocation(1);
 		window.Answer(true);
+		wait.Answer(true);
+		Pay((APvDZ_ITEM)2);
 		Assert.True(Upgrade.WasLocationUnlocked(1));
-		Assert.Equal(500, Upgrade.GetCoins());
+		Assert.Equal(2000, Upgrade.GetCoins());
 	}
 
 	[Fact]
 	public void M4_RefillLivesWithBoughtMedals()
 	{
 		for (int i = 0; i < 3; i++) Upgrade.SpendLife();
+		Upgrade.AddMedals(1);
 		Load("interface", 2);
 		Menu<LevelSelectMenu>().ShowLifes();
 		Wait("healthMenu").Answer(true);
@@ -140,7 +143,7 @@ public class JobTests : IDisposable
 		Assert.Equal(2, Upgrade.GetLifes());
 		Pay(APvDZ_ITEM.STACK);
 		Assert.Equal(5, Upgrade.GetLifes());
-		Assert.Equal(CONST.MEDAL_PRICE[0] - 2, Upgrade.GetMedals());
+		Assert.Equal(1 + CONST.MEDAL_PRICE[0] - 2, Upgrade.GetMedals());
 		Assert.Null(BaseMenu.activePopupMenu);
 	}
 
@@ -213,6 +216,12 @@ public class JobTests : IDisposable
 		Host.Frames(2);
 		Assert.Equal(Text(TEXT_ID.PROC_REQUEST_FAIL), shop.waitMenu.text.text);
 		Assert.Equal(0, Upgrade.GetValue(UPGRADE_ENTITY.TOMATO));
+		Upgrade.AddCoins(23000);
+		shop.BuyPlant(7);
+		shop.BuyPlant(8);
+		Assert.Equal(2, Upgrade.GetValue(UPGRADE_ENTITY.PEPPER));
+		Assert.True(Upgrade.IsAddDamage());
+		Assert.Equal(100, Upgrade.GetCoins());
 	}
 
 	[Fact]
@@ -223,11 +232,11 @@ public class JobTests : IDisposable
 		ShopMenu shop = Menu<ShopMenu>();
 		shop.OpenWithBack(Menu<MainMenu>());
 		Host.Frame();
-		shop.BuyPowerup(6);
-		Assert.Equal(new[] { 3, 3, 3 }, new[] { Upgrade.GetSpec(0), Upgrade.GetSpec(1), Upgrade.GetSpec(2) });
-		Assert.Equal("500", shop.coinsCount.text);
+		shop.BuyPowerup(3);
+		Assert.Equal(new[] { 0, 8, 0 }, new[] { Upgrade.GetSpec(0), Upgrade.GetSpec(1), Upgrade.GetSpec(2) });
+		Assert.Equal("1300", shop.coinsCount.text);
 		Assert.Same(Menu<SuccessMenu>(), BaseMenu.activePopupMenu);
-		Assert.Equal(Line(20, 0), Menu<SuccessMenu>().caption.text);
+		Assert.Equal(Line(17, 0), Menu<SuccessMenu>().caption.text);
 	}
 
 	[Fact]
@@ -343,7 +352,9 @@ public class JobTests : IDisposable
 		Assert.Equal("Level 1", result.caption.text);
 		Host.Frames(10);
 		Assert.InRange(int.Parse(result.pointsCount.text), 1, 1799);
-		Host.Frames(80);
+		Host.Frames(50); // the second half doubles the coins
+		Assert.InRange(int.Parse(result.coinsCount.text), 76, 149);
+		Host.Frames(30);
 		Assert.Equal("1800", result.pointsCount.text);
 		Assert.Equal("150", result.coinsCount.text);
 		Assert.True(result.doubleCoinsAnim.gameObject.activeSelf);
@@ -358,13 +369,18 @@ public class JobTests : IDisposable
 		Won(0, 5, 2000);
 		Finish(0, 6, 2000, 10, true);
 		WinLoseMenu result = Menu<WinLoseMenu>();
+		for (int i = 0; i < CONST.MAX_LIFE_COUNT; i++) Upgrade.SpendLife();
+		Upgrade.AddMedals(2);
 		result.RestartLevel(true);
+		Wait("healthMenu").Answer(true);
+		Assert.Equal(0, Upgrade.GetMedals());
 		Assert.Equal(CONST.MAX_LIFE_COUNT - 1, Upgrade.GetLifes());
 		Assert.Same(Menu<GameMenu>(), BaseMenu.activeMenu);
 
 		Upgrade.AddCoins(1990);
 		GameLogic.GameOver(true);
-		result.NextLevel();
+		Host.Back();
+		Host.Frame();
 		TempUpgradeMenu temp = Menu<TempUpgradeMenu>();
 		Assert.Same(temp, BaseMenu.activePopupMenu);
 		Assert.Equal("1300", temp.price.text);
@@ -375,6 +391,29 @@ public class JobTests : IDisposable
 		Host.Frames(2);
 		Assert.Equal("interface", Host.scene);
 		Assert.Same(Menu<LevelSelectMenu>(), BaseMenu.activeMenu);
+	}
+
+	[Fact]
+	public void L4_OfferAfterLossesShopAndFreeCoins()
+	{
+		Won(0, 10, 2000);
+		WinLoseMenu.loseCount = 1;
+		Finish(0, 11, 0, 0, false);
+		WinLoseMenu result = Menu<WinLoseMenu>();
+		ShopMenu shop = Menu<ShopMenu>();
+		// The lost level has the tomato, not bought yet: the offer opens the shop at it.
+		result.OpenLevelSelect();
+		Wait("proposalMenu").Answer(true);
+		Assert.Same(shop, BaseMenu.activeMenu);
+		Assert.True(shop.shopPlantsTab.slots[1].description[0].gameObject.activeSelf);
+		shop.ClickBackButton();
+		result.OpenShop();
+		Assert.Same(shop, BaseMenu.activeMenu);
+		shop.ClickBackButton();
+		result.FreeCoins();
+		Host.Frame();
+		Assert.Equal(PAI_ADV.REWARD_COINS, Upgrade.GetCoins());
+		Assert.Equal("+" + PAI_ADV.REWARD_COINS, Wait("waitMenu").text.text);
 	}
 
 	[Fact]
@@ -434,7 +473,9 @@ public class JobTests : IDisposable
 		ten.Foldout();
 		Assert.True(ten.toDisable[0].activeSelf);
 		Assert.False(first.toDisable[0].activeSelf);
-		for (int i = 0; i < 5; i++) menu.ShowAds();
+		for (int i = 0; i < 4; i++) menu.ShowAds();
+		Assert.False(menu.adsButtons[1].activeSelf);
+		menu.ShowAds();
 		Assert.True(menu.adsButtons[1].activeSelf);
 		menu.ShowAds(0);
 		Assert.Equal("Videos\n001", menu.adsButtons[1].GetComponentsInChildren<Text>(true)[0].text);

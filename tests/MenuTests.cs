@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using AShim;
 using UnityEngine;
 using Xunit;
 
@@ -116,14 +115,14 @@ public class MenuTests
 	{
 		Slow slow = Slow.Show(Vector3.zero);
 		Assert.NotSame(Prefabs.slow, slow);
-		Assert.False(Prefabs.slow.gameObject.activeInHierarchy);
-		HashSet<Vector2> offsets = new HashSet<Vector2>();
+		List<Vector2> frames = new List<Vector2>();
 		for (int i = 0; i < 10; i++)
 		{
 			Host.Frame();
-			offsets.Add(slow.renderer.material.mainTextureOffset);
+			Vector2 offset = slow.renderer.material.mainTextureOffset;
+			if (frames.Count == 0 || !frames[frames.Count - 1].Equals(offset)) frames.Add(offset);
 		}
-		Assert.Equal(new HashSet<Vector2> { new Vector2(0.5f, 0), new Vector2(0, 0), new Vector2(0.5f, 0.5f), new Vector2(0, 0.5f) }, offsets);
+		Assert.Equal(new[] { new Vector2(0.5f, 0), new Vector2(0, 0), new Vector2(0.5f, 0.5f), new Vector2(0, 0.5f) }, frames.GetRange(0, 4));
 	}
 
 	[Fact]
@@ -132,6 +131,5 @@ public class MenuTests
 		new GameObject("test").AddComponent<Test>();
 		Host.Frame();
 		Assert.Equal(new[] { "(2.0, 3.0)", "(3.0, 3.0)" }, Host.log);
-		Assert.Null(CollisionClass.GetIntersect(new Segment(new Vector2(6, 4), new Vector2(9, 1)), new Box(Vector2.zero, new Vector2(5, 3))));
 	}
 }

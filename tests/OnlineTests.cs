@@ -80,7 +80,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void ConnectSeeAFriendsScoreDisconnectAndNoConnection()
+	public void O1_ConnectSeeAFriendsScoreDisconnectAndNoConnection()
 	{
 		Player(100002, "00-04", 1500);
 		APvDZ_Progress.SetLevelPoints(0, 4, 900);
@@ -114,7 +114,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void InvitedFriendsGiveLivesBackOnce()
+	public void O2_InvitedFriendsGiveLivesBackOnce()
 	{
 		Start();
 		for (int i = 0; i < 3; i++)
@@ -129,7 +129,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void NotificationsScheduledInTheBackgroundAndCancelledOnReturn()
+	public void O3_NotificationsScheduledInTheBackgroundAndCancelledOnReturn()
 	{
 		Start();
 		Upgrade.SpendLife();
@@ -144,7 +144,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void ConsumableCountsOnlyWhenTheServerValidatesIt()
+	public void O4_ConsumableCountsOnlyWhenTheServerValidatesIt()
 	{
 		// A Google Play build (a placeholder, not a key): consumables are validated by the game's server.
 		APvDZ_Platform.publicKey = "test";
@@ -185,10 +185,12 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void FriendsAvatarsOnTheirFurthestLevels()
+	public void M6_FriendsAvatarsOnTheirFurthestLevels()
 	{
 		Player(100002, "00-04", 1500);
 		Player(100003, "01-02", 700);
+		for (int i = 0; i < 4; i++)
+			APvDZ_Progress.SetLevelPoints(0, i, 1000);
 		Start(2);
 		LevelSelectMenu map = MenuController.GetMenu<LevelSelectMenu>();
 		FriendAvatar[] shown = map.friendAvatars.Where(a => a.gameObject.activeSelf).ToArray();
@@ -202,7 +204,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void LikeAndFollowRewardedOnce()
+	public void S5_LikeFollowAndAdvertRewardedOnce()
 	{
 		Account(false);
 		Start();
@@ -212,8 +214,8 @@ public class OnlineTests : IDisposable
 		Host.Frames(2);
 		Assert.Equal("https://www.facebook.com/zombieharvest", Host.openedUrls.Single());
 		Assert.Equal(coins, Upgrade.GetCoins());
-		Account(true); // liked in the browser, then back to the game
 		Host.Pause(true);
+		Account(true); // liked in the browser, then back to the game
 		Host.Pause(false);
 		Host.Frames(2);
 		Assert.Equal(coins + 400, Upgrade.GetCoins());
@@ -225,10 +227,17 @@ public class OnlineTests : IDisposable
 		Host.Frames(2);
 		Assert.Equal(new[] { "2817132247" }, TwitterAndroid.follows);
 		Assert.Equal(coins + 800, Upgrade.GetCoins());
+
+		shop.GetFreeCoins();
+		Host.Frame();
+		Assert.Equal(coins + 800 + PAI_ADV.REWARD_COINS, Upgrade.GetCoins());
+		Host.reachability = NetworkReachability.NotReachable;
+		shop.GetFreeCoins();
+		Assert.Equal(LocalizedTexts.GetValue(TEXT_ID.FB_NO_INTERNET_MASSAGE), shop.waitMenu.text.text);
 	}
 
 	[Fact]
-	public void AchievementPostedAndRecorded()
+	public void A2_AchievementPostedAndRecorded()
 	{
 		Start();
 		AchievementsSlot slot = MenuController.GetMenu<AchievementsMenu>().achievementsTab.slots[1];
@@ -243,5 +252,16 @@ public class OnlineTests : IDisposable
 		Assert.EndsWith("#ZombieHarvest " + APvDZ_Platform.social_link[0], TwitterAndroid.tweets.Single());
 		Assert.True(APvDZ_Progress.WasPostedTwitter((ACHIEVEMENT)1));
 		Assert.False(APvDZ_Progress.WasPostedTwitter((ACHIEVEMENT)0));
+
+		SceneBuilder.Register();
+		Host.LoadScene(SceneBuilder.Level);
+		Host.Frame();
+		AchievementsNewWindow window = MenuController.GetMenu<AchievementsNewWindow>();
+		APvDZ_Progress.newAchievements.Clear();
+		APvDZ_Progress.newAchievements.Add(2);
+		window.Show(MenuController.GetMenu<GameMenu>());
+		window.PostFacebook();
+		Host.Frames(2);
+		Assert.True(APvDZ_Progress.WasPostedFacebook((ACHIEVEMENT)2));
 	}
 }

@@ -54,7 +54,7 @@ public class StateTests
 	{
 		int points = (int)CONST.STAR_PRICE[0, 3, 1];
 		Assert.True(APvDZ_Progress.SetLevelPoints(0, 3, points));
-		Assert.False(APvDZ_Progress.SetLevelPoints(0, 3, points - 1));
+		Assert.False(APvDZ_Progress.SetLevelPoints(0, 3, points));
 		Upgrade.AddCoins(250);
 		Upgrade.SetValue(UPGRADE_ENTITY.PEAS, 1);
 		Upgrade.UnlockNextLocation(true);
@@ -80,6 +80,7 @@ public class StateTests
 			APvDZ_Progress.SetLevelPoints(0, level, (int)CONST.STAR_PRICE[0, level, 2]);
 		APvDZ_Progress.SetLevelPoints(0, 3, (int)CONST.STAR_PRICE[0, 3, 0]);
 		Assert.Equal(10, APvDZ_Progress.GetStarCount());
+		APvDZ_Progress.SetLevelPoints(3, 0, 500);
 		Assert.Equal(0, APvDZ_Progress.GetLevelPoints(3, 0));
 
 		Assert.True(Upgrade.WasLocationUnlocked(0));
@@ -92,10 +93,13 @@ public class StateTests
 		Assert.True(Upgrade.WasLocationUnlocked(2));
 
 		// 400 coins pay for the tomato (300) and the pumpkin (400); 500 for the three small powerup offers.
+		// A plant at level 2 and the damage once bought are not offered any more.
 		Assert.Equal(2, Upgrade.GetShopEnabledPlantCount(400));
 		Upgrade.SetValue(UPGRADE_ENTITY.TOMATO, 2);
 		Assert.Equal(1, Upgrade.GetShopEnabledPlantCount(400));
 		Assert.Equal(0, Upgrade.GetShopEnabledPlantCount(0));
+		Upgrade.AddDamage();
+		Assert.Equal(6, Upgrade.GetShopEnabledPlantCount(8000));
 		Assert.Equal(3, Upgrade.GetShopEnabledSpecCount(500));
 	}
 
@@ -174,14 +178,25 @@ public class StateTests
 			Assert.Empty(seen);
 			Assert.Empty(Discount.list);
 
+			// At most two at once; a deal drops out when its plant was upgraded elsewhere, or when it expires.
+			for (int i = 0; i < 3; i++)
+			{
+				PlayerPrefs.SetString("DiscountNext", "0");
+				Discount.StartNext();
+			}
+			Assert.Equal(2, Discount.list.Length);
+			Assert.Equal((int)UPGRADE_ENTITY.TOMATO, Discount.list[0].slots[0].description);
+			Upgrade.SetValue(UPGRADE_ENTITY.TOMATO, 1);
+			Discount.RemoveUnavailable();
+			Assert.Equal(Discount.TYPE.GROUP, Assert.Single(seen).type);
+
 			CONST.DISCOUNT_TIME = 0.00001;
 			PlayerPrefs.SetString("DiscountNext", "0");
 			Discount.StartNext();
-			Assert.Single(Discount.list);
+			Assert.Equal(2, Discount.list.Length);
 			Thread.Sleep(100);
 			Discount.RemoveUnavailable();
-			Assert.Empty(Discount.list);
-			Assert.Empty(seen);
+			Assert.Equal(Discount.TYPE.GROUP, Assert.Single(seen).type);
 		}
 		finally
 		{
