@@ -193,6 +193,9 @@ public class JobTests : IDisposable
 		shop.OpenTab(2);
 		Assert.False(shop.shopCoinsTab.slots[5].gameObject.activeSelf);
 		Assert.Equal(Line(21, 0), shop.shopCoinsTab.slots[0].caption.text);
+		shop.OpenTab(5);
+		Assert.True(shop.shopSalesTab.allPlants.gameObject.activeSelf);
+		Assert.False(shop.shopSalesTab.deals[0].gameObject.activeSelf);
 		shop.ClickBackButton();
 		Assert.True(shop.shopPlantsTab.gameObject.activeSelf);
 		Assert.False(shop.shopCoinsTab.gameObject.activeSelf);

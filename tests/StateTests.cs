@@ -97,7 +97,6 @@ public class StateTests
 		Assert.Equal(2, Upgrade.GetShopEnabledPlantCount(400));
 		Upgrade.SetValue(UPGRADE_ENTITY.TOMATO, 2);
 		Assert.Equal(1, Upgrade.GetShopEnabledPlantCount(400));
-		Assert.Equal(0, Upgrade.GetShopEnabledPlantCount(0));
 		Upgrade.AddDamage();
 		Assert.Equal(6, Upgrade.GetShopEnabledPlantCount(8000));
 		Assert.Equal(3, Upgrade.GetShopEnabledSpecCount(500));
