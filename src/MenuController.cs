@@ -23,6 +23,7 @@ public class MenuController : MonoBehaviour
 		if (!_purchaseInit)
 		{
 			_purchaseInit = true;
+			AM_Purchase.productPricesReceived += ShopDesc.SetPrices;
 			Debug.Log("APvDZ_Purchase.Init: " + APvDZ_Purchase.Init(RequestsServer.ValidatePurchase));
 		}
 

@@ -45,6 +45,21 @@ public class ShopDesc
 		new ShopDesc("Double coins\nEvery level gives twice the coins.", "2.99")
 	};
 
+	// The store's prices, in APvDZ_ITEM order, replace the ones shown; a product the store didn't price keeps its own.
+	public static void SetPrices(string[] prices)
+	{
+		int[] shop = { 21, 22, 23, 24, 25, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 31, 32, 33, 35 };
+		for (int i = 0; i < prices.Length; i++)
+		{
+			if (string.IsNullOrEmpty(prices[i]))
+				continue;
+			if (shop[i] >= 0)
+				list[shop[i]].price = prices[i];
+			else if (i >= (int)APvDZ_ITEM.DISCOUNT_PARTIAL && i < (int)APvDZ_ITEM.STACK)
+				Discount.prices[i - (int)APvDZ_ITEM.DISCOUNT_PARTIAL] = prices[i];
+		}
+	}
+
 	ShopDesc(string text, int coins) : this(text, coins.ToString())
 	{
 	}

@@ -150,10 +150,19 @@ public class OnlineTests : IDisposable
 		APvDZ_Platform.publicKey = "test";
 		typeof(MenuController).GetField("_purchaseInit", Statics).SetValue(null, false);
 		typeof(AM_Purchase).GetField("_wasInit", Statics).SetValue(null, false);
+		string packPrice = ShopDesc.list[21].price, dealPrice = Discount.prices[0];
 		try
 		{
 			Start();
 			Assert.Contains("APvDZ_Purchase Init result:True", Host.log);
+			// The store's prices (test code answers the inventory) replace the ones the shop and the deals show.
+			string[] skus = (string[])typeof(AM_Purchase).GetField("_items", Statics).GetValue(null);
+			((Delegate)typeof(GoogleIABManager).GetField("queryInventorySucceededEvent", Statics).GetValue(null)).DynamicInvoke(
+				new List<GooglePurchase>(), new List<GoogleSkuInfo> { new GoogleSkuInfo { productId = skus[0], price = "US$\u00a01.23" },
+					new GoogleSkuInfo { productId = skus[11], price = "PLN 2,49" } });
+			Assert.Equal("US$ 1.23", ShopDesc.list[21].price);
+			Assert.Equal("2,49", Discount.prices[0]);
+			Assert.Equal("14.99", ShopDesc.list[25].price);
 			ShopMenu shop = MenuController.GetMenu<ShopMenu>();
 			int coins = Upgrade.GetCoins();
 			BuyPaid(shop);
@@ -167,6 +176,8 @@ public class OnlineTests : IDisposable
 		}
 		finally
 		{
+			ShopDesc.list[21].price = packPrice;
+			Discount.prices[0] = dealPrice;
 			APvDZ_Platform.publicKey = "";
 			typeof(MenuController).GetField("_purchaseInit", Statics).SetValue(null, false);
 			typeof(AM_Purchase).GetField("_wasInit", Statics).SetValue(null, false);
