@@ -21,18 +21,7 @@ namespace UnityEngine
 		Material shared;
 		[NonSerialized] Material instance;
 		// The renderer's own copy of its shared material, made on first use and kept.
-		public Material material
-		{
-			get
-			{
-				if ((object)instance == null)
-				{
-					instance = (object)shared != null ? (Material)shared.Copy() : new Material();
-					shared = instance;
-				}
-				return instance;
-			}
-		}
+		public Material material { get { return Own(ref instance, ref shared); } }
 	}
 
 	public class Mesh : Object
@@ -46,18 +35,7 @@ namespace UnityEngine
 	{
 		public Mesh sharedMesh;
 		[NonSerialized] Mesh instance;
-		public Mesh mesh
-		{
-			get
-			{
-				if ((object)instance == null)
-				{
-					instance = (object)sharedMesh != null ? (Mesh)sharedMesh.Copy() : new Mesh();
-					sharedMesh = instance;
-				}
-				return instance;
-			}
-		}
+		public Mesh mesh { get { return Own(ref instance, ref sharedMesh); } }
 	}
 
 	public class Texture : Object { }

@@ -37,6 +37,13 @@ namespace UnityEngine
 			return copy;
 		}
 		internal virtual Object Copy() { var o = (Object)MemberwiseClone(); o.destroyed = false; return o; }
+		// A component's own copy of a shared asset (Renderer.material, MeshFilter.mesh), made on first use and kept.
+		internal static T Own<T>(ref T instance, ref T shared) where T : Object, new()
+		{
+			if ((object)instance == null)
+				instance = shared = (object)shared != null ? (T)shared.Copy() : new T();
+			return instance;
+		}
 
 		public static void Destroy(Object obj) { if ((object)obj != null) Host.destroyQueue.Add(obj); }
 		public static void DontDestroyOnLoad(GameObject target) { target.keep = true; }
