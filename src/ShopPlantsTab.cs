@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public class ShopPlantsTab : MonoBehaviour
 {
@@ -53,13 +52,8 @@ public class ShopPlantsTab : MonoBehaviour
 		}
 	}
 
-	// Shows the description of one slot and hides the others'.
 	public void Foldout(int slot)
 	{
-		for (int i = 0; i < slots.Length; i++)
-		{
-			foreach (Text text in slots[i].description)
-				text.gameObject.SetActive(i == slot);
-		}
+		ShopPowerupsTab.Foldout(slots, slot);
 	}
 }

@@ -22,8 +22,13 @@ public class ShopPowerupsTab : MonoBehaviour
 		}
 	}
 
-	// Shows the description of one offer and hides the others'.
 	public void Foldout(int id)
+	{
+		Foldout(slots, id);
+	}
+
+	// Shows the description of one slot and hides the others' (the plants tab's slots too).
+	public static void Foldout(ShopPowerupsSlot[] slots, int id)
 	{
 		for (int i = 0; i < slots.Length; i++)
 		{
