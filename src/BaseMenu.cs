@@ -48,7 +48,8 @@ public class BaseMenu : MonoBehaviour
 	{
 		if (value)
 		{
-			if (_activePopupMenu != null && _activePopupMenu != this)
+			// The popup stays over its full menu when that menu is shown again.
+			if (_activePopupMenu != null && _activePopupMenu != this && (popup || _activeMenu != this))
 				_activePopupMenu.SetActive(false);
 			if (popup)
 				_activePopupMenu = this;

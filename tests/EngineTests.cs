@@ -67,6 +67,9 @@ public class EngineTests
 		Host.Frame();
 		Assert.Equal(new Vector2(70, 40), target.sizeDelta);
 		Assert.Equal(DrivenTransformProperties.SizeDeltaX | DrivenTransformProperties.SizeDeltaY, rect.drivenProperties);
+		content.GetComponent<Text>().text = "Hi";
+		Host.Frame();
+		Assert.Equal(new Vector2(20, 20), target.sizeDelta);
 		content.SetActive(false);
 		Assert.Equal(DrivenTransformProperties.None, rect.drivenProperties);
 	}

@@ -90,7 +90,9 @@ public class JobTests : IDisposable
 		for (int i = 0; i < 29; i++) Won(0, i, 2000 + 200 * i);
 		APvDZ_Progress.newAchievements.Clear();
 		Finish(0, 29, 8000, 50, true);
+		Assert.Equal("Garden cleared", Menu<AchievementsNewWindow>().caption.text);
 		Assert.True(LevelSelectMenu.needMove);
+		PlayerPrefs.SetString("DiscountNext", "0");
 		Menu<WinLoseMenu>().NextLevel();
 		Host.Frames(2);
 		LevelSelectMenu map = Menu<LevelSelectMenu>();
@@ -99,6 +101,10 @@ public class JobTests : IDisposable
 		Assert.True(map.locationLocks[1].dark.gameObject.activeSelf);
 		Host.Frames(60);
 		Assert.False(map.locationLocks[1].dark.gameObject.activeSelf);
+		// The hot deal due after the walk; closing it opens the next level's briefing over the map.
+		Assert.Same(Menu<HotDealMenu>(), BaseMenu.activePopupMenu);
+		Host.Back();
+		Host.Frame();
 		Assert.IsType<BriefingMenu>(BaseMenu.activePopupMenu);
 		Assert.Equal("Level 31", Menu<BriefingMenu>().caption.text);
 		Assert.Equal(30, GameLogic.levelLocationNumber);
@@ -463,18 +469,20 @@ public class JobTests : IDisposable
 	[Fact]
 	public void A1_AchievementsListAndAdsCounter()
 	{
-		Won(0, 0, 1500);
+		for (int i = 0; i < 20; i++) Won(0, i, 1500);
+		for (int i = 0; i < 10; i++) Won(1, i, 1500);
 		Load("interface");
 		AchievementsMenu menu = Menu<AchievementsMenu>();
 		menu.OpenWithBack(Menu<MainMenu>());
 		Host.Frame();
-		AchievementsSlot first = menu.achievementsTab.slots[0], ten = menu.achievementsTab.slots[1];
+		AchievementsSlot first = menu.achievementsTab.slots[0], garden = menu.achievementsTab.slots[2];
 		Assert.Equal("You won your first level.", first.description[0].text);
 		Assert.True(first.icons[3].gameObject.activeSelf);
-		Assert.Equal("Win 10 levels.", ten.description[0].text);
-		Assert.Equal(0.1f, ten.icons[1].fillAmount, 3);
-		ten.Foldout();
-		Assert.True(ten.toDisable[0].activeSelf);
+		// Only the first location's levels count for it.
+		Assert.False(garden.icons[3].gameObject.activeSelf);
+		Assert.Equal(20f / 30, garden.icons[1].fillAmount, 3);
+		garden.Foldout();
+		Assert.True(garden.toDisable[0].activeSelf);
 		Assert.False(first.toDisable[0].activeSelf);
 		for (int i = 0; i < 4; i++) menu.ShowAds();
 		Assert.False(menu.adsButtons[1].activeSelf);

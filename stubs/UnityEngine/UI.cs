@@ -75,7 +75,18 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		string m_Text = "";
-		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+		// A new text marks its rect for the layout pass, as it does in Unity.
+		public string text
+		{
+			get { return m_Text; }
+			set
+			{
+				if (m_Text == (value ?? "")) return;
+				m_Text = value ?? "";
+				var rect = GetComponent<RectTransform>();
+				if (rect != null) LayoutRebuilder.MarkLayoutForRebuild(rect);
+			}
+		}
 	}
 
 	[RequireComponent(typeof(RectTransform))]
