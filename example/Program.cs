@@ -23,7 +23,6 @@ public static class Example
 
 	public static void Main()
 	{
-		Host.echo = false;
 		SceneBuilder.Register();
 		Host.LoadScene("interface");
 		Host.Frames(2);

@@ -67,6 +67,8 @@ public static class SceneBuilder
 		Component[] tabs = { shop.shopPlantsTab, shop.shopPowerupsTab, shop.shopCoinsTab, shop.shopMedalsTab, shop.shopFreeCoinsTab, shop.shopSalesTab };
 		for (int i = 0; i < tabs.Length; i++) shop.tabGameObjects[i].list = new[] { tabs[i].gameObject, shop.scrollRects[i].gameObject };
 		shop.OpenTab(0);
+		// The sales tab's deal panels: a message over one reopens it as a popup, keeping the shop in front.
+		foreach (HotDealMenu deal in shop.shopSalesTab.deals) deal.popup = true;
 		foreach (WinLoseMenu wl in _menus.OfType<WinLoseMenu>()) Child(wl.hint, "arrow");
 		// Each level button has its own place on the map: 30 a row, one row per location.
 		foreach (LevelSelectMenu map in _menus.OfType<LevelSelectMenu>())

@@ -21,16 +21,9 @@ public class BaseMenu : MonoBehaviour
 		get { return _activePopupMenu; }
 	}
 
+	// LevelSelectMenu extends it.
 	public virtual void Awake()
 	{
-		// A menu the scene shows by itself is the current one when no menu is.
-		if (_activeMenu == null && _activePopupMenu == null)
-		{
-			if (popup)
-				_activePopupMenu = this;
-			else
-				_activeMenu = this;
-		}
 	}
 
 	public virtual void Update()

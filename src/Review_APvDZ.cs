@@ -8,8 +8,8 @@ public static class Review_APvDZ
 
 	public static void Leave(int levelLocationNumber)
 	{
-		string asked = "apvdz_review_" + levelLocationNumber;
-		if (Array.IndexOf(LEVELS, levelLocationNumber) < 0 || PlayerPrefs.HasKey("apvdz_review") || PlayerPrefs.HasKey(asked))
+		string asked = "ReviewAsked" + levelLocationNumber;
+		if (Array.IndexOf(LEVELS, levelLocationNumber) < 0 || PlayerPrefs.HasKey("Reviewed") || PlayerPrefs.HasKey(asked))
 			return;
 		PlayerPrefs.SetInt(asked, 1);
 		Debug.Log(AMAlerts.Show("Rate us", "Do you enjoy the game? Please rate it.",
@@ -17,7 +17,7 @@ public static class Review_APvDZ
 			{
 				if (index == 1)
 				{
-					PlayerPrefs.SetInt("apvdz_review", 1);
+					PlayerPrefs.SetInt("Reviewed", 1);
 					Application.OpenURL("market://details?id=" + APvDZ_Platform.prefix);
 				}
 			}));

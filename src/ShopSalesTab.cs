@@ -13,8 +13,6 @@ public class ShopSalesTab : MonoBehaviour
 		{
 			bool shown = i < Discount.list.Length;
 			deals[i].gameObject.SetActive(shown);
-			// A message over a panel reopens it as a popup, keeping the shop in front.
-			deals[i].popup = true;
 			if (shown)
 				deals[i].Show(i);
 		}

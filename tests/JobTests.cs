@@ -82,6 +82,10 @@ public class JobTests : IDisposable
 		Assert.False(map.locationLocks[1].unlockButton.activeSelf);
 		Assert.True(map.locationLocks[1].baloon.gameObject.activeSelf);
 		Assert.False(map.shopCount.transform.parent.gameObject.activeSelf);
+		// A location with a won level is open without its stars or coins.
+		Won(1, 0, 10);
+		Load("interface", 2);
+		Assert.True(Upgrade.WasLocationUnlocked(1));
 	}
 
 	[Fact]
@@ -108,6 +112,10 @@ public class JobTests : IDisposable
 		Assert.IsType<BriefingMenu>(BaseMenu.activePopupMenu);
 		Assert.Equal("Level 31", Menu<BriefingMenu>().caption.text);
 		Assert.Equal(30, GameLogic.levelLocationNumber);
+		// The map was a one-time start: the level scene opens at its game menu.
+		Host.LoadScene(SceneBuilder.Level);
+		Host.Frames(2);
+		Assert.Same(Menu<GameMenu>(), BaseMenu.activeMenu);
 	}
 
 	[Fact]
@@ -184,6 +192,8 @@ public class JobTests : IDisposable
 	public void S1_ShopOpensWithBadgesAndTabs()
 	{
 		Upgrade.AddCoins(600);
+		PlayerPrefs.SetString("DiscountNext", "0");
+		Discount.StartNext();
 		Load("interface");
 		ShopMenu shop = Menu<ShopMenu>();
 		shop.OpenWithBack(Menu<MainMenu>());
@@ -191,9 +201,15 @@ public class JobTests : IDisposable
 		Assert.Equal("600", shop.coinsCount.text);
 		Assert.Equal("4", shop.upgradeCount.text);
 		Assert.Equal("3", shop.powerupCount.text);
-		Assert.Equal("1", shop.saleCount.text);
+		Assert.Equal("2", shop.saleCount.text);
 		Assert.True(shop.salesTabButton.interactable);
 		Assert.Equal("500", shop.shopPlantsTab.slots[0].price.text);
+		shop.OpenTab(1);
+		ShopPowerupsSlot[] offers = shop.shopPowerupsTab.slots;
+		Assert.Equal(Line(14, 0), offers[0].caption.text);
+		Assert.Equal(Color.white, offers[0].price.color);
+		Assert.Equal(Line(15, 0), offers[1].caption.text);
+		Assert.Equal(Color.gray, offers[1].price.color);
 		shop.OpenTab(3);
 		Assert.Equal(Line(31, 0), shop.shopMedalsTab.slots[0].caption.text);
 		shop.OpenTab(2);
@@ -201,7 +217,8 @@ public class JobTests : IDisposable
 		Assert.Equal(Line(21, 0), shop.shopCoinsTab.slots[0].caption.text);
 		shop.OpenTab(5);
 		Assert.True(shop.shopSalesTab.allPlants.gameObject.activeSelf);
-		Assert.False(shop.shopSalesTab.deals[0].gameObject.activeSelf);
+		Assert.Equal("-50%", shop.shopSalesTab.deals[0].discountValue.text);
+		Assert.False(shop.shopSalesTab.deals[1].gameObject.activeSelf);
 		shop.ClickBackButton();
 		Assert.True(shop.shopPlantsTab.gameObject.activeSelf);
 		Assert.False(shop.shopCoinsTab.gameObject.activeSelf);
@@ -231,6 +248,9 @@ public class JobTests : IDisposable
 		Assert.Equal(2, Upgrade.GetValue(UPGRADE_ENTITY.PEPPER));
 		Assert.True(Upgrade.IsAddDamage());
 		Assert.Equal(100, Upgrade.GetCoins());
+		// Nothing is left to upgrade, however many coins there are.
+		Upgrade.AddCoins(8000);
+		Assert.Equal("0", shop.upgradeCount.text);
 	}
 
 	[Fact]
@@ -446,6 +466,11 @@ public class JobTests : IDisposable
 	public void H1_HotDealShownAndBought()
 	{
 		PlayerPrefs.SetString("DiscountNext", "0");
+		Discount.StartNext();
+		// The deal started a while ago: 90 of its minutes are left, however fast the test runs.
+		Discount[] started = Discount.list;
+		started[0].expired = DateTime.UtcNow.AddMinutes(90.5);
+		Discount.Save(started);
 		Load("interface", 2);
 		HotDealMenu deal = Menu<HotDealMenu>();
 		Assert.Same(deal, BaseMenu.activePopupMenu);
@@ -453,7 +478,7 @@ public class JobTests : IDisposable
 		Assert.Equal(Text(TEXT_ID.HOT_DEALS_CAPTION), deal.caption.text);
 		Assert.Equal("-50%", deal.discountValue.text);
 		Assert.Equal(Discount.prices[1], deal.price.text);
-		Assert.Equal("11:59", deal.timer.text);
+		Assert.Equal("01:30", deal.timer.text);
 		deal.Buy();
 		Host.Frames(2);
 		Assert.Equal(Text(TEXT_ID.PROC_FAIL), Wait("waitMenu").caption.text);

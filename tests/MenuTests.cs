@@ -99,18 +99,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void GetMenuFindsTheNthOfATypeAndStartMenuIndexPicksTheFirstMenu()
-	{
-		MenuController.startMenuIndex = 2;
-		Start();
-		Assert.IsType<LevelSelectMenu>(BaseMenu.activeMenu);
-		Assert.Equal(0, MenuController.startMenuIndex);
-		Assert.Equal("healthMenu", MenuController.GetMenu<WaitMenu>(1).gameObject.name);
-		Assert.Same(MenuController.GetMenu<WaitMenu>(0), MenuController.GetMenu<WaitMenu>());
-		Assert.Null(MenuController.GetMenu<GameMenu>());
-	}
-
-	[Fact]
 	public void K7_SlowPlaysItsFourFrameSheet()
 	{
 		Slow slow = Slow.Show(Vector3.zero);

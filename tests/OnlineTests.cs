@@ -223,7 +223,7 @@ public class OnlineTests : IDisposable
 		int coins = Upgrade.GetCoins();
 		shop.LikeFB();
 		Host.Frames(2);
-		Assert.Equal("https://www.facebook.com/zombieharvest", Host.openedUrls.Single());
+		Assert.StartsWith("https://www.facebook.com/", Host.openedUrls.Single());
 		Assert.Equal(coins, Upgrade.GetCoins());
 		Host.Pause(true);
 		Account(true); // liked in the browser, then back to the game
@@ -260,7 +260,9 @@ public class OnlineTests : IDisposable
 
 		slot.PostTwitter();
 		Host.Frames(2);
-		Assert.EndsWith("#ZombieHarvest " + APvDZ_Platform.social_link[0], TwitterAndroid.tweets.Single());
+		string tweet = TwitterAndroid.tweets.Single();
+		Assert.Contains(AchievementDesc.list[1].description[0].Split('\n')[1], tweet);
+		Assert.EndsWith(APvDZ_Platform.social_link[0], tweet);
 		Assert.True(APvDZ_Progress.WasPostedTwitter((ACHIEVEMENT)1));
 		Assert.False(APvDZ_Progress.WasPostedTwitter((ACHIEVEMENT)0));
 

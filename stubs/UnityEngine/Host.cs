@@ -12,7 +12,6 @@ namespace UnityEngine
 		public static float deltaTime = 0.05f;
 		public static NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static List<string> log = new List<string>();
-		public static bool echo;
 		public static List<string> openedUrls = new List<string>();
 		public static bool quitCalled;
 		public static string scene;
@@ -194,7 +193,6 @@ namespace UnityEngine
 		static void Write(string line)
 		{
 			Host.log.Add(line);
-			if (Host.echo) Console.WriteLine(line);
 		}
 	}
 }

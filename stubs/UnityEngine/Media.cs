@@ -9,11 +9,9 @@ namespace UnityEngine
 {
 	public class Material : Object
 	{
-		internal Dictionary<string, float> floats = new Dictionary<string, float>();
 		public Vector2 mainTextureOffset { get; set; }
 		public Vector2 mainTextureScale { get; set; } = Vector2.one;
-		public void SetFloat(string name, float value) { floats[name] = value; }
-		internal override Object Copy() { var m = (Material)base.Copy(); m.floats = new Dictionary<string, float>(floats); return m; }
+		public void SetFloat(string name, float value) { }
 	}
 
 	public class Renderer : Component
@@ -40,28 +38,21 @@ namespace UnityEngine
 
 	public class Texture : Object { }
 
-	// Holds the image's bytes as loaded (never changed in place, so copies may share them).
-	public class Texture2D : Texture
-	{
-		internal byte[] data = new byte[0];
-	}
+	public class Texture2D : Texture { }
 
 	public class Sprite : Object { }
 	public class Camera : Component { }
 
 	public class AudioSource : Component
 	{
-		internal bool isPlaying;
-		public void Play() { isPlaying = true; }
+		public void Play() { }
 	}
 
 	public class ParticleSystem : Component
 	{
-		internal bool isPlaying;
-		internal int particleCount;
-		public void Play() { isPlaying = true; particleCount++; }
-		public void Stop() { isPlaying = false; }
-		public void Clear() { particleCount = 0; }
+		public void Play() { }
+		public void Stop() { }
+		public void Clear() { }
 	}
 
 	public class AnimationClip : Object
@@ -82,9 +73,8 @@ namespace UnityEngine
 	public class Animation : Component, IEnumerable
 	{
 		List<AnimationState> states = new List<AnimationState>();
-		internal bool isPlaying;
 		public void AddClip(AnimationClip clip, string newName) { states.Add(new AnimationState { name = newName, clip = clip }); }
-		public void Play() { isPlaying = states.Count > 0; }
+		public void Play() { }
 		public void Rewind(string name)
 		{
 			foreach (var s in states) if (s.name == name) s.time = 0;

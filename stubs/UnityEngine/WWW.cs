@@ -57,7 +57,7 @@ namespace UnityEngine
 			done = true;
 		}
 
-		public void LoadImageIntoTexture(Texture2D tex) { tex.data = bytes; }
+		public void LoadImageIntoTexture(Texture2D tex) { }
 	}
 
 	// Fields sent url-encoded, each value in the encoding given (UTF-8 by default).
