@@ -61,16 +61,14 @@ public static class APvDZ_Progress
 			case ACHIEVEMENT.MORE_DAMAGE:
 				count = Upgrade.IsAddDamage() ? 1 : 0;
 				break;
-			case ACHIEVEMENT.FIRST_LOCATION:
-				for (int i = 0; i < 30; i++)
-					count += GetLevelPoints(0, i) > 0 ? 1 : 0;
-				break;
 			case ACHIEVEMENT.TEN_PERFECT:
 				for (int i = 0; i < 90; i++)
 					count += GetLevelStars(i / 30, i % 30) == 3 ? 1 : 0;
 				break;
 			default:
-				for (int i = 0; i < 90; i++)
+				// Won levels: of the first location only for its achievement, else of all three.
+				int levels = (ACHIEVEMENT)achievement == ACHIEVEMENT.FIRST_LOCATION ? 30 : 90;
+				for (int i = 0; i < levels; i++)
 					count += GetLevelPoints(i / 30, i % 30) > 0 ? 1 : 0;
 				break;
 		}

@@ -11,11 +11,7 @@ public class JobTests : IDisposable
 {
 	public JobTests()
 	{
-		Host.Reset();
-		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		APvDZ_Progress.newAchievements.Clear();
-		LevelSelectMenu.needMove = false;
-		GameLogic.SetLevelLocationNumber(0, 0);
+		StateTests.NewGame();
 		// A purchase an earlier test left unanswered would block the store, as in a restarted game it would not.
 		typeof(AM_Purchase).GetField("_purchaseResultCallback", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		SceneBuilder.Register();

@@ -9,6 +9,12 @@ public class StateTests
 {
 	public StateTests()
 	{
+		NewGame();
+	}
+
+	// A new player in a fresh engine: also the start of each job test.
+	internal static void NewGame()
+	{
 		Host.Reset();
 		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
 		APvDZ_Progress.newAchievements.Clear();

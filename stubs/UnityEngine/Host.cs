@@ -187,12 +187,8 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log(object message) { Write(Convert.ToString(message ?? "Null", CultureInfo.InvariantCulture)); }
-		public static void LogError(object message) { Write("Error: " + Convert.ToString(message ?? "Null", CultureInfo.InvariantCulture)); }
-		internal static void LogException(Exception e) { Write("Exception: " + e); Console.Error.WriteLine(e); }
-		static void Write(string line)
-		{
-			Host.log.Add(line);
-		}
+		public static void Log(object message) { Host.log.Add(Convert.ToString(message ?? "Null", CultureInfo.InvariantCulture)); }
+		public static void LogError(object message) { Host.log.Add("Error: " + Convert.ToString(message ?? "Null", CultureInfo.InvariantCulture)); }
+		internal static void LogException(Exception e) { Host.log.Add("Exception: " + e); Console.Error.WriteLine(e); }
 	}
 }

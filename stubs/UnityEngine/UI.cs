@@ -81,8 +81,9 @@ namespace UnityEngine.UI
 			get { return m_Text; }
 			set
 			{
-				if (m_Text == (value ?? "")) return;
-				m_Text = value ?? "";
+				value = value ?? "";
+				if (m_Text == value) return;
+				m_Text = value;
 				var rect = GetComponent<RectTransform>();
 				if (rect != null) LayoutRebuilder.MarkLayoutForRebuild(rect);
 			}
