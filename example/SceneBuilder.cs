@@ -124,7 +124,8 @@ public static class SceneBuilder
 			else if (t.IsArray && Fillable(t.GetElementType()))
 			{
 				int n;
-				if (!Sizes.TryGetValue(go.name + "." + f.Name, out n) && !Sizes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out n)
+				if (!Sizes.TryGetValue(go.name + "." + f.Name, out n) && !Sizes.TryGetValue(owner.GetType().Name + "." + f.Name, out n)
+					&& !Sizes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out n)
 					&& !Sizes.TryGetValue(f.Name, out n)) n = 3;
 				Array a = (Array)v ?? Array.CreateInstance(t.GetElementType(), n);
 				for (int i = 0; i < a.Length; i++)

@@ -35,6 +35,7 @@ public class AchievementsNewWindow : BaseMenu
 			description.text = popUp[1] + "\n" + popUp[2];
 		icon.sprite = achievementSprites[_achievement];
 		OpenWithBack(backMenu);
+		postButtons[0].interactable = postButtons[1].interactable = true;
 
 		// Both post buttons are hidden without social links, since posting indexes social_link.
 		if(APvDZ_Platform.social_link == null)

@@ -146,6 +146,8 @@ public class HotDealMenu : BaseMenu
 
         discountValue.text = "-" + _discount.value + "%";
 
+        caption.text = LocalizedTexts.GetValue(TEXT_ID.HOT_DEALS_CAPTION);
+
         switch (_discount.type)
         {
             case Discount.TYPE.PARTIAL:
@@ -253,8 +255,6 @@ public class HotDealMenu : BaseMenu
                 break;
             }
         }
-
-        caption.text = LocalizedTexts.GetValue(TEXT_ID.HOT_DEALS_CAPTION);
 
         if (!string.IsNullOrEmpty(APvDZ_Platform.flurry_key))
         {

@@ -22,7 +22,7 @@ public class RequestsServer : Singleton<RequestsServer> {
 	}
 
 	private string url = "http://api.game-server.example/pvz.php";
-	public Texture2D defaultAvatar = Resources.Load<Texture2D>("Avatar");
+	public Texture2D defaultAvatar;
 	
 	private bool _isGetting = false;
 	private Dictionary<long, UserData> _userDatas = new Dictionary<long, UserData>();
@@ -284,14 +284,14 @@ public class RequestsServer : Singleton<RequestsServer> {
 		Debug.Log("AddNotifications");
 		if(Upgrade.GetLifes() < CONST.MAX_LIFE_COUNT) {
 			if(_notifyLifeId == null) {
-				string text = LocalizedTexts.values[0x62+(int)(UnityEngine.Random.value * 3)].values[(int)Localization_APvDZ.language];
+				string text = LocalizedTexts.values[0x62+UnityEngine.Random.Range(0, 3)].values[(int)Localization_APvDZ.language];
 				_notifyLifeId = EtceteraAndroid.scheduleNotification((long)(Upgrade.maxLifesTime - DateTime.UtcNow).TotalSeconds, "Zombie Harvest", text, text, string.Empty);
 			}
 		}
 		if(_notifyId == null) {
 			int[] ids = new int[CONST.NOTIFICATION_PERIOD.Length];
 			for(int i = 0; i < CONST.NOTIFICATION_PERIOD.Length; i++) {
-				string text = LocalizedTexts.values[0x27 + (int)(UnityEngine.Random.value * 3)].values[(int)Localization_APvDZ.language];
+				string text = LocalizedTexts.values[0x27 + UnityEngine.Random.Range(0, 3)].values[(int)Localization_APvDZ.language];
 				var timeOfEvent = (DateTime.UtcNow.AddDays(CONST.NOTIFICATION_PERIOD[i]) - DateTime.UtcNow).TotalSeconds;
 				ids[i] = EtceteraAndroid.scheduleNotification((long)timeOfEvent, "Zombie Harvest", text, text, string.Empty);
 			}
@@ -367,6 +367,7 @@ public class RequestsServer : Singleton<RequestsServer> {
 	
 	public override void Init()
 	{
+		defaultAvatar = Resources.Load<Texture2D>("Avatar");
 		if(!string.IsNullOrEmpty(APvDZ_Platform.fbAppId)) {
 			FacebookAndroid.init(true);
 			FacebookManager.sessionOpenedEvent += OnLoginSuccess;
@@ -702,10 +703,7 @@ public class RequestsServer : Singleton<RequestsServer> {
 	private void _twPostMessage() {
 		// Post Status Update
 		_twImage = Application.streamingAssetsPath + "/raw/" + _twImage;
-		var www = new WWW(_twImage);
-		while(!www.isDone)
-			Thread.Sleep(10);
-		TwitterAndroid.postStatusUpdate( _twMsg + " " + _twLink, www.bytes );
+		StartCoroutine(WaitForRequest(new WWW(_twImage), www => TwitterAndroid.postStatusUpdate( _twMsg + " " + _twLink, www.bytes )));
 	}
 	
 	private void _checkFollow() {

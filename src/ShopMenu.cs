@@ -82,7 +82,7 @@ public class ShopMenu : CurrencyMenu
             hint.SetActive(GameLogic.levelLocationNumber == 4 && 
                 Upgrade.GetValue(UPGRADE_ENTITY.SUNFLOWER) < 1 && GameLogic.isEnd && !GameLogic.isLose);
         }
-        else
+        if (value)
         {
             // Порядок поиска свободного предмета в магазине: растения
             // спецпредметы, монетки.

@@ -9,6 +9,5 @@ public class ShopPowerupsSlot : ShopCoinsSlot
 
 public class ShopPlantsSlot : ShopPowerupsSlot
 {
-    public Image[] icons;
     public Image soldOut;
 }

@@ -4,7 +4,9 @@ public class Slow : MonoBehaviour
 {
 	public static Slow Show(Vector3 pos)
 	{
-		return (Slow) Instantiate(Prefabs.slow);
+		Slow slow = (Slow) Instantiate(Prefabs.slow);
+		slow.transform.position = pos;
+		return slow;
 	}
 	
 	// Use this for initialization

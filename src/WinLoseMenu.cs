@@ -163,7 +163,7 @@ public class WinLoseMenu : BaseMenu {
             }
         }
         if (specVariants.Count > 0) {
-            resultVariants.Add(specVariants[(int)(UnityEngine.Random.value * specVariants.Count)]);
+            resultVariants.Add(specVariants[UnityEngine.Random.Range(0, specVariants.Count)]);
         }
 
 
@@ -181,7 +181,7 @@ public class WinLoseMenu : BaseMenu {
                     result = SHOP_ITEM.PUMPKIN_1;
                 } else {
                     if (resultVariants.Count > 0) {
-                        result = resultVariants[(int)(UnityEngine.Random.value * resultVariants.Count)];
+                        result = resultVariants[UnityEngine.Random.Range(0, resultVariants.Count)];
                     }
                 }
                 break;
@@ -203,7 +203,7 @@ public class WinLoseMenu : BaseMenu {
                         resultVariants.Add(SHOP_ITEM.CORN_2);
                     }
                     if (resultVariants.Count > 0) {
-                        result = resultVariants[(int)(UnityEngine.Random.value * resultVariants.Count)];
+                        result = resultVariants[UnityEngine.Random.Range(0, resultVariants.Count)];
                     }
                 }
                 break;
@@ -255,7 +255,7 @@ public class WinLoseMenu : BaseMenu {
                 }
 
                 if (resultVariants.Count > 0) {
-                    result = resultVariants[(int)(UnityEngine.Random.value * resultVariants.Count)];
+                    result = resultVariants[UnityEngine.Random.Range(0, resultVariants.Count)];
                 }
                 break;
 

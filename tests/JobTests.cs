@@ -192,8 +192,11 @@ public class JobTests : IDisposable
 		Discount.StartNext();
 		Load("interface");
 		ShopMenu shop = Menu<ShopMenu>();
+		shop.OpenTab(2); // left open last time
 		shop.OpenWithBack(Menu<MainMenu>());
 		Host.Frame();
+		Assert.True(shop.shopPlantsTab.gameObject.activeSelf);
+		Assert.False(shop.shopCoinsTab.gameObject.activeSelf);
 		Assert.Equal("600", shop.coinsCount.text);
 		Assert.Equal("4", shop.upgradeCount.text);
 		Assert.Equal("3", shop.powerupCount.text);
@@ -215,9 +218,6 @@ public class JobTests : IDisposable
 		Assert.True(shop.shopSalesTab.allPlants.gameObject.activeSelf);
 		Assert.Equal("-50%", shop.shopSalesTab.deals[0].discountValue.text);
 		Assert.False(shop.shopSalesTab.deals[1].gameObject.activeSelf);
-		shop.ClickBackButton();
-		Assert.True(shop.shopPlantsTab.gameObject.activeSelf);
-		Assert.False(shop.shopCoinsTab.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -471,7 +471,7 @@ public class JobTests : IDisposable
 		HotDealMenu deal = Menu<HotDealMenu>();
 		Assert.Same(deal, BaseMenu.activePopupMenu);
 		Assert.Equal(Discount.TYPE.COMPLETE, Discount.list[0].type);
-		Assert.Equal(Text(TEXT_ID.HOT_DEALS_CAPTION), deal.caption.text);
+		Assert.Equal(Text(TEXT_ID.DISCOUNT_COMPLETE), deal.caption.text);
 		Assert.Equal("-50%", deal.discountValue.text);
 		Assert.Equal(Discount.prices[1], deal.price.text);
 		Assert.Equal("01:30", deal.timer.text);

@@ -101,8 +101,9 @@ public class MenuTests
 	[Fact]
 	public void K7_SlowPlaysItsFourFrameSheet()
 	{
-		Slow slow = Slow.Show(Vector3.zero);
+		Slow slow = Slow.Show(new Vector3(1, 2, 0));
 		Assert.NotSame(Prefabs.slow, slow);
+		Assert.Equal(new Vector3(1, 2, 0), slow.transform.position);
 		List<Vector2> frames = new List<Vector2>();
 		for (int i = 0; i < 10; i++)
 		{

@@ -272,9 +272,13 @@ public class OnlineTests : IDisposable
 		AchievementsNewWindow window = MenuController.GetMenu<AchievementsNewWindow>();
 		APvDZ_Progress.newAchievements.Clear();
 		APvDZ_Progress.newAchievements.Add(2);
+		APvDZ_Progress.newAchievements.Add(3);
 		window.Show(MenuController.GetMenu<GameMenu>());
 		window.PostFacebook();
 		Host.Frames(2);
 		Assert.True(APvDZ_Progress.WasPostedFacebook((ACHIEVEMENT)2));
+		// The next achievement can be posted too.
+		window.ClickBackButton();
+		Assert.True(window.postButtons[0].interactable);
 	}
 }
