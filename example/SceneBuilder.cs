@@ -125,7 +125,6 @@ public static class SceneBuilder
 			{
 				int n;
 				if (!Sizes.TryGetValue(go.name + "." + f.Name, out n) && !Sizes.TryGetValue(owner.GetType().Name + "." + f.Name, out n)
-					&& !Sizes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out n)
 					&& !Sizes.TryGetValue(f.Name, out n)) n = 3;
 				Array a = (Array)v ?? Array.CreateInstance(t.GetElementType(), n);
 				for (int i = 0; i < a.Length; i++)
