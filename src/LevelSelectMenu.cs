@@ -54,16 +54,16 @@ public class LevelSelectMenu : CurrencyMenu
 
         if (locationNumber > 0)
         {
-            LocationLock _locationLock = locationLocks[locationNumber];
+            LocationLock locationLock = locationLocks[locationNumber];
             // These must be set after Setup, because Setup clears _openBaloon at its start.
-            _openBaloon = _locationLock.baloon;
-            _openLocationDark = _locationLock.dark;
-            if (!_locationLock.baloon.gameObject.activeSelf) _locationLock.baloon.gameObject.SetActive(true);
-            _locationLock.dark.gameObject.SetActive(true);
-            _locationLock.dark.material.mainTextureOffset = Vector2.right * 0;
-            Rect __rectDark = _locationLock.dark.uvRect;
-            __rectDark.x = 0;
-            _locationLock.dark.uvRect = __rectDark;
+            _openBaloon = locationLock.baloon;
+            _openLocationDark = locationLock.dark;
+            if (!locationLock.baloon.gameObject.activeSelf) locationLock.baloon.gameObject.SetActive(true);
+            locationLock.dark.gameObject.SetActive(true);
+            locationLock.dark.material.mainTextureOffset = Vector2.zero;
+            Rect darkRect = locationLock.dark.uvRect;
+            darkRect.x = 0;
+            locationLock.dark.uvRect = darkRect;
         }
     }
 
@@ -71,9 +71,9 @@ public class LevelSelectMenu : CurrencyMenu
     {
         // This is read before base.SetActive changes it, so Setup runs only when the menu goes
         // from hidden to shown.
-        bool __needShow = !this.gameObject.activeInHierarchy;
+        bool needShow = !this.gameObject.activeInHierarchy;
         base.SetActive(value);
-        if (value && __needShow)
+        if (value && needShow)
         {
             Setup(true);
 
@@ -103,16 +103,16 @@ public class LevelSelectMenu : CurrencyMenu
             // Buttons are 30 per location. Index 47 is location 1, level 17. A level is open if it
             // is the first, already played, or follows a played level. Level 0 depends on level 29
             // of the previous location.
-            int __loc = i / 30;
-            int __lvl = i % 30;
+            int location = i / 30;
+            int level = i % 30;
             LevelButtonNew button = buttons[i];
-            if (i == 0 || APvDZ_Progress.GetLevelPoints(__loc, __lvl) > 0 ||
+            if (i == 0 || APvDZ_Progress.GetLevelPoints(location, level) > 0 ||
                 (i > 0 && 
-                ((__lvl > 0  &&  APvDZ_Progress.GetLevelPoints(__loc, __lvl - 1) > 0) || 
-                (__lvl == 0 && APvDZ_Progress.GetLevelPoints(__loc - 1, 29) > 0))))
+                ((level > 0  &&  APvDZ_Progress.GetLevelPoints(location, level - 1) > 0) || 
+                (level == 0 && APvDZ_Progress.GetLevelPoints(location - 1, 29) > 0))))
             {
-                if (__loc < 3) GameLogic.SetLevelLocationNumber(__lvl, __loc);
-                button.SetStarCount(APvDZ_Progress.GetLevelPoints(__loc, __lvl) > 0 ? APvDZ_Progress.GetLevelStars(__loc, __lvl) : 0);
+                if (location < 3) GameLogic.SetLevelLocationNumber(level, location);
+                button.SetStarCount(APvDZ_Progress.GetLevelPoints(location, level) > 0 ? APvDZ_Progress.GetLevelStars(location, level) : 0);
             }
             else
             {
@@ -126,10 +126,10 @@ public class LevelSelectMenu : CurrencyMenu
 
         if (flags != null) flags.ShowFlag(prevButtonNumber);
 
-        int __nextLocation = (prevButtonNumber + 1) / 30;
-        if (!Upgrade.WasLocationUnlocked(__nextLocation) && 
-            __nextLocation < 3 && 
-            APvDZ_Progress.GetStarCount() >= CONST.LOCATION_START_PRICE[__nextLocation])
+        int nextLocation = (prevButtonNumber + 1) / 30;
+        if (!Upgrade.WasLocationUnlocked(nextLocation) && 
+            nextLocation < 3 && 
+            APvDZ_Progress.GetStarCount() >= CONST.LOCATION_START_PRICE[nextLocation])
         {
             needMove = true;
             // OpenLocation calls Setup again with needMove set. The early return keeps this pass
@@ -147,10 +147,9 @@ public class LevelSelectMenu : CurrencyMenu
         if (!Upgrade.WasLocationUnlocked((prevButtonNumber + 1) / 30))
         {
             currButton.SetStarCount(-1);
-            RectTransform __myAvatarRect = myAvatar.GetComponent<RectTransform>(); 
-            Vector2 __prevButtonAnchor = prevButton.GetComponent<RectTransform>().anchorMax;
-            myAvatar.GetComponent<RectTransform>().anchorMax = __prevButtonAnchor;
-            __myAvatarRect.anchorMin = __prevButtonAnchor;
+            Vector2 prevButtonAnchor = prevButton.GetComponent<RectTransform>().anchorMax;
+            myAvatar.GetComponent<RectTransform>().anchorMax = prevButtonAnchor;
+            myAvatar.GetComponent<RectTransform>().anchorMin = prevButtonAnchor;
             myAvatar.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
             if (needMove)
             {
@@ -164,25 +163,23 @@ public class LevelSelectMenu : CurrencyMenu
             _time = 1f;
             currButton.SetStarCount(-1);
             prevButton.SetStarCount(0);
-            RectTransform __myAvatarRect = myAvatar.GetComponent<RectTransform>();
-            Vector2 __prevButtonAnchor = prevButton.GetComponent<RectTransform>().anchorMax;
-            myAvatar.GetComponent<RectTransform>().anchorMax = __prevButtonAnchor;
-            __myAvatarRect.anchorMin = __prevButtonAnchor;
+            Vector2 prevButtonAnchor = prevButton.GetComponent<RectTransform>().anchorMax;
+            myAvatar.GetComponent<RectTransform>().anchorMax = prevButtonAnchor;
+            myAvatar.GetComponent<RectTransform>().anchorMin = prevButtonAnchor;
             myAvatar.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
             prevButtonNumber--;
         }
         else
         {
-            RectTransform __myAvatarRect = myAvatar.GetComponent<RectTransform>();
-            Vector2 __currButtonAnchor = currButton.GetComponent<RectTransform>().anchorMax;
-            myAvatar.GetComponent<RectTransform>().anchorMax = __currButtonAnchor;
-            __myAvatarRect.anchorMin = __currButtonAnchor;
+            Vector2 currButtonAnchor = currButton.GetComponent<RectTransform>().anchorMax;
+            myAvatar.GetComponent<RectTransform>().anchorMax = currButtonAnchor;
+            myAvatar.GetComponent<RectTransform>().anchorMin = currButtonAnchor;
             myAvatar.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         }
 
         _bossMove = null;
         _bossMoveTo = -1;
-        BOSS_TYPE[] __bosses = { BOSS_TYPE.DEFAULT, BOSS_TYPE.DRACULA, BOSS_TYPE.ZOMBOPOLEON, BOSS_TYPE.DYSON, BOSS_TYPE.KING };
+        BOSS_TYPE[] bosses = { BOSS_TYPE.DEFAULT, BOSS_TYPE.DRACULA, BOSS_TYPE.ZOMBOPOLEON, BOSS_TYPE.DYSON, BOSS_TYPE.KING };
         
         for (int i = 0; i < 5; i++)
         {
@@ -190,22 +187,21 @@ public class LevelSelectMenu : CurrencyMenu
             // already played, the boss is shown there and set to move to its next stop. If none is
             // found below 120, _bossMoveTo stays -1 and Update shrinks it away instead.
             int x = prevButtonNumber + 1;
-            if (CONST.MUST_BOSS_DIE(__bosses[i], x / 30, x % 30) || CONST.MUST_BOSS_RETIRE(__bosses[i], x / 30, x % 30))
+            if (CONST.MUST_BOSS_DIE(bosses[i], x / 30, x % 30) || CONST.MUST_BOSS_RETIRE(bosses[i], x / 30, x % 30))
             {
                 if (APvDZ_Progress.GetLevelPoints(x / 30, x % 30) > 0 && x < 88)
                 {
                     bossAvatars[i].gameObject.SetActive(true);
-                    RectTransform __bossRect = bossAvatars[i].GetComponent<RectTransform>();
-                    Vector2 __currButtonAnchor = buttons[x].GetComponent<RectTransform>().anchorMax;
-                    bossAvatars[i].GetComponent<RectTransform>().anchorMax = __currButtonAnchor;
-                    __bossRect.anchorMin = __currButtonAnchor;
+                    Vector2 buttonAnchor = buttons[x].GetComponent<RectTransform>().anchorMax;
+                    bossAvatars[i].GetComponent<RectTransform>().anchorMax = buttonAnchor;
+                    bossAvatars[i].GetComponent<RectTransform>().anchorMin = buttonAnchor;
                     bossAvatars[i].GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
                     // Only the last boss that matches here is animated.
                     _bossMove = bossAvatars[i];
                     x++;
                     for ( ; x < 120; x++)
                     {
-                        if (CONST.MUST_BOSS_DIE(__bosses[i], x / 30, x % 30) || CONST.MUST_BOSS_RETIRE(__bosses[i], x / 30, x % 30))
+                        if (CONST.MUST_BOSS_DIE(bosses[i], x / 30, x % 30) || CONST.MUST_BOSS_RETIRE(bosses[i], x / 30, x % 30))
                         {
                             _bossMoveTo = x;
                             break;
@@ -220,13 +216,12 @@ public class LevelSelectMenu : CurrencyMenu
             // already played.
             for ( ; x < 120; x++)
             {
-                if (CONST.MUST_BOSS_DIE(__bosses[i], x / 30, x % 30) || CONST.MUST_BOSS_RETIRE(__bosses[i], x / 30, x % 30))
+                if (CONST.MUST_BOSS_DIE(bosses[i], x / 30, x % 30) || CONST.MUST_BOSS_RETIRE(bosses[i], x / 30, x % 30))
                 {
                     bossAvatars[i].gameObject.SetActive(true);
-                    RectTransform __bossRect = bossAvatars[i].GetComponent<RectTransform>();
-                    Vector2 __currButtonAnchor = buttons[x].GetComponent<RectTransform>().anchorMax;
-                    bossAvatars[i].GetComponent<RectTransform>().anchorMax = __currButtonAnchor;
-                    __bossRect.anchorMin = __currButtonAnchor;
+                    Vector2 buttonAnchor = buttons[x].GetComponent<RectTransform>().anchorMax;
+                    bossAvatars[i].GetComponent<RectTransform>().anchorMax = buttonAnchor;
+                    bossAvatars[i].GetComponent<RectTransform>().anchorMin = buttonAnchor;
                     bossAvatars[i].GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
                     break;
                 }
@@ -239,31 +234,31 @@ public class LevelSelectMenu : CurrencyMenu
         // level 29 of the previous location has points.
         for (int i = 1; i < locationLocks.Length; i++)
         {
-            LocationLock __lock = locationLocks[i];
-            __lock.unlockButton.SetActive(APvDZ_Progress.GetLevelPoints(i - 1, 29) > 0);
-            __lock.starLabels.text = APvDZ_Progress.GetStarCount() + "/" + CONST.LOCATION_START_PRICE[i];
+            LocationLock locationLock = locationLocks[i];
+            locationLock.unlockButton.SetActive(APvDZ_Progress.GetLevelPoints(i - 1, 29) > 0);
+            locationLock.starLabels.text = APvDZ_Progress.GetStarCount() + "/" + CONST.LOCATION_START_PRICE[i];
             if (i < 3)
             {
                 if (Upgrade.WasLocationUnlocked(i))
                 {
-                    __lock.baloon.gameObject.SetActive(false);
-                    __lock.dark.gameObject.SetActive(false);
+                    locationLock.baloon.gameObject.SetActive(false);
+                    locationLock.dark.gameObject.SetActive(false);
                 }
                 else
                 {
-                    if (!__lock.baloon.gameObject.activeSelf) __lock.baloon.gameObject.SetActive(true);
-                    __lock.dark.gameObject.SetActive(true);
-                    Rect __rectDark = __lock.dark.uvRect;
+                    if (!locationLock.baloon.gameObject.activeSelf) locationLock.baloon.gameObject.SetActive(true);
+                    locationLock.dark.gameObject.SetActive(true);
+                    Rect darkRect = locationLock.dark.uvRect;
                     // The overlay starts at offset 0 only when the previous location is open.
                     // Update then slides it from 0 to -1.
-                    __rectDark.x = Upgrade.WasLocationUnlocked(i - 1) ? 0 : 1;
-                    __lock.dark.uvRect = __rectDark;
+                    darkRect.x = Upgrade.WasLocationUnlocked(i - 1) ? 0 : 1;
+                    locationLock.dark.uvRect = darkRect;
                 }
-                __lock.baloon.anchoredPosition = Vector2.zero;
+                locationLock.baloon.anchoredPosition = Vector2.zero;
             }
             else
             {
-                __lock.baloon.gameObject.SetActive(false);
+                locationLock.baloon.gameObject.SetActive(false);
             }
         }
 
@@ -272,29 +267,29 @@ public class LevelSelectMenu : CurrencyMenu
 
         if (needScroll)
         {
-            float __aspectRatio = (float)Screen.width / Screen.height;
+            float aspectRatio = (float)Screen.width / Screen.height;
 
-            float __location;
+            float position;
             if (currButton != null)
             {
-                __location = currButton.GetComponent<RectTransform>().anchorMin.x;
-                if (prevButton != null) __location = 0.5f * (__location + prevButton.GetComponent<RectTransform>().anchorMin.x);
+                position = currButton.GetComponent<RectTransform>().anchorMin.x;
+                if (prevButton != null) position = 0.5f * (position + prevButton.GetComponent<RectTransform>().anchorMin.x);
             }
             else
             {
-                __location = prevButton.GetComponent<RectTransform>().anchorMin.x;
+                position = prevButton.GetComponent<RectTransform>().anchorMin.x;
             }
             // The map is 24 aspect-units wide and the view is aspectRatio wide. At 16:9 with
             // anchor 0.3, 0.3 becomes 0.4, then 0.4*24/22.22 - 0.037 = 0.395, clamped to 0..1.
-            __location *= 1.3333334f;
+            position *= 1.3333334f;
             
             //               <-----aspectRatio----->   <---------->
             // <---------24f------------>                              24f - aspectRatio
             //               <--0.5f * aspectRatio-> 
             //              <-->0.5f * (24f - aspectRatio)
-            __location = Mathf.Clamp01(__location * 24f / (24f - __aspectRatio) - 0.5f * __aspectRatio / 24f);
+            position = Mathf.Clamp01(position * 24f / (24f - aspectRatio) - 0.5f * aspectRatio / 24f);
 
-            Vector2 nPos = __location * Vector2.right;
+            Vector2 nPos = position * Vector2.right;
             mapScroll.normalizedPosition = nPos;
             ScrollMap(nPos);
         }
@@ -304,8 +299,7 @@ public class LevelSelectMenu : CurrencyMenu
         if (currButton == buttons[0] && CameraHorFOV.needAnim)
         {
             hole.gameObject.SetActive(true);
-            Material __holeMaterial = hole.material;
-            __holeMaterial.SetFloat("_Cutoff", 0);
+            hole.material.SetFloat("_Cutoff", 0);
 
             StartCoroutine(Hole(1));
         }
@@ -316,13 +310,13 @@ public class LevelSelectMenu : CurrencyMenu
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
 
-        Material __holeMaterial = hole.material;
-        __holeMaterial.SetFloat("_Cutoff", 0);
+        Material holeMaterial = hole.material;
+        holeMaterial.SetFloat("_Cutoff", 0);
         while (time > 0)
         {
             time -= Time.deltaTime;
             // _Cutoff rises from 0 to 1 as time counts down to 0.
-            __holeMaterial.SetFloat("_Cutoff", 1 - Easing.EaseOutCubic(time));
+            holeMaterial.SetFloat("_Cutoff", 1 - Easing.EaseOutCubic(time));
             yield return new WaitForEndOfFrame();
         }
         hole.gameObject.SetActive(false);
@@ -339,27 +333,27 @@ public class LevelSelectMenu : CurrencyMenu
         _scroll--;
         if (_scroll >= 0)
         {
-            float __aspectRatio = (float)Screen.width / Screen.height;
+            float aspectRatio = (float)Screen.width / Screen.height;
 
-            float __location;
+            float position;
             if (currButton != null)
             {
-                __location = currButton.GetComponent<RectTransform>().anchorMin.x;
-                if (prevButton != null) __location = 0.5f * (__location + prevButton.GetComponent<RectTransform>().anchorMin.x);
+                position = currButton.GetComponent<RectTransform>().anchorMin.x;
+                if (prevButton != null) position = 0.5f * (position + prevButton.GetComponent<RectTransform>().anchorMin.x);
             }
             else
             {
-                __location = prevButton.GetComponent<RectTransform>().anchorMin.x;
+                position = prevButton.GetComponent<RectTransform>().anchorMin.x;
             }
-            __location *= 1.3333334f;
+            position *= 1.3333334f;
 
             //               <-----aspectRatio----->   <---------->
             // <---------24f------------>                              24f - aspectRatio
             //               <--0.5f * aspectRatio-> 
             //              <-->0.5f * (24f - aspectRatio)
-            __location = Mathf.Clamp01(__location * 24f / (24f - __aspectRatio) - 0.5f * __aspectRatio / 24f);
+            position = Mathf.Clamp01(position * 24f / (24f - aspectRatio) - 0.5f * aspectRatio / 24f);
 
-            Vector2 nPos = __location * Vector2.right;
+            Vector2 nPos = position * Vector2.right;
             mapScroll.normalizedPosition = nPos;
             ScrollMap(nPos);
         }
@@ -381,7 +375,7 @@ public class LevelSelectMenu : CurrencyMenu
                     // Over one run of _time from 1 to 0, the boss travels four buttons. With
                     // prevButtonNumber 10 and _time 0.5, i is 12, so the boss is between buttons
                     // 12 and 13. buttons must reach at least five entries past prevButtonNumber.
-                    float i = prevButtonNumber + (float)(1 - _time) * 4;
+                    float i = prevButtonNumber + (1 - _time) * 4;
                     LevelButtonNew button1 = buttons[Mathf.FloorToInt(i + 1)];
                     LevelButtonNew button0 = buttons[Mathf.FloorToInt(i)];
                     // This flips the fraction, since CalculateBezier returns button1 at 0 and
@@ -414,9 +408,9 @@ public class LevelSelectMenu : CurrencyMenu
                 i = (3 - 2 * i) * i * i;
                 _openBaloon.anchoredPosition = Vector3.up * 1300 * (1 - i);
                 _openLocationDark.gameObject.SetActive(i > 0);
-                Rect __rect = _openLocationDark.uvRect;
-                __rect.x = i - 1;
-                _openLocationDark.uvRect = __rect;
+                Rect darkRect = _openLocationDark.uvRect;
+                darkRect.x = i - 1;
+                _openLocationDark.uvRect = darkRect;
             }
 
             // With no current button, which is the locked-location case, the run stops at 0.725.
@@ -503,9 +497,9 @@ public class LevelSelectMenu : CurrencyMenu
 
     public void ScrollMap(Vector2 value)
     {
-        float __aspectRatio = (float)Screen.width / Screen.height;
+        float aspectRatio = (float)Screen.width / Screen.height;
         // At 16:9, value.x 0 scrolls the map to about -3.98, and 1 to about -231.5.
-        locationMapNew.Scroll((value.x * (__aspectRatio - 24f) - __aspectRatio * 0.5f + 0.5f) * 10.24f);
+        locationMapNew.Scroll((value.x * (aspectRatio - 24f) - aspectRatio * 0.5f + 0.5f) * 10.24f);
     }
 
     public void PlayLevel(int number)
@@ -547,7 +541,7 @@ public class LevelSelectMenu : CurrencyMenu
                         {
                             if (index == 1)
                             {
-                                Action<bool, int> callback = new Action<bool, int>((bool success, int value1) =>
+                                Action<bool, int> callback = (success, item) =>
                                 {
                                     if (success)
                                     {
@@ -555,7 +549,7 @@ public class LevelSelectMenu : CurrencyMenu
                                         // index, so item 18 reads entry 0. The 2 refill medals are
                                         // taken from the bought amount instead of spent
                                         // separately.
-                                        int medalCount = CONST.MEDAL_PRICE[value1 - 6 - 12];
+                                        int medalCount = CONST.MEDAL_PRICE[item - (int)APvDZ_ITEM.MEDAL_1];
                                         Upgrade.AddMedals(medalCount - 2);
                                         Upgrade.SetMaxLifes();
                                         waitMenu.SetActive(false);
@@ -564,9 +558,9 @@ public class LevelSelectMenu : CurrencyMenu
                                     {
                                         waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.PROC_FAIL),
                                            LocalizedTexts.GetValue(TEXT_ID.PROC_REQUEST_FAIL),
-                                           false, true, false, this, (result1) => { });
+                                           false, true, false, this, (answer) => { });
                                     }
-                                });
+                                };
                                 waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.PROC_WAIT), LocalizedTexts.GetValue(TEXT_ID.PROC_REQUEST), true, false, false, this, null);
                                 waitMenu.BuyItem(APvDZ_ITEM.STACK, callback);
                             }
@@ -660,8 +654,8 @@ public class LevelSelectMenu : CurrencyMenu
     /// </summary>
     private bool _BuyUnlock()
     {
-        int __price = CONST.PRICE_SPEC[8];
-        if (Upgrade.SpendCoins(__price))
+        int price = CONST.PRICE_SPEC[8];
+        if (Upgrade.SpendCoins(price))
         {
             OpenLocation(Upgrade.UnlockNextLocation(true), true, false);
             return true;
@@ -688,20 +682,19 @@ public class LevelSelectMenu : CurrencyMenu
             {
                 // The localized text must have at least three line breaks. The shortfall and the
                 // package amount go between the pieces.
-                string[] _strings = LocalizedTexts.GetValue(TEXT_ID.NOT_ENOUGH_TEXT).Split('\n');
+                string[] parts = LocalizedTexts.GetValue(TEXT_ID.NOT_ENOUGH_TEXT).Split('\n');
                 waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.NOT_ENOUGH_CAPTION),
-                   _strings[0] + lacks + _strings[1] + "\n" + _strings[2] + CONST.PRICE_COINS[i] + _strings[3],
+                   parts[0] + lacks + parts[1] + "\n" + parts[2] + CONST.PRICE_COINS[i] + parts[3],
                    false, true, true, this, (ok) =>
                    {
                        if (ok)
                        {
-                           Action<bool, int> callback = new Action<bool, int>((bool success, int value1) =>
+                           Action<bool, int> callback = (success, item) =>
                            {
                                if (success)
                                {
                                    waitMenu.SetActive(false);
-                                   int price0 = CONST.PRICE_COINS[value1];
-                                   Upgrade.AddCoins(price0);
+                                   Upgrade.AddCoins(CONST.PRICE_COINS[item]);
                                    buyFunc();
                                }
                                else
@@ -710,7 +703,7 @@ public class LevelSelectMenu : CurrencyMenu
                                        LocalizedTexts.GetValue(TEXT_ID.PROC_REQUEST_FAIL),
                                        false, true, false, this, (result) => { waitMenu.SetActive(false); });
                                }
-                           });
+                           };
                            waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.PROC_WAIT), LocalizedTexts.GetValue(TEXT_ID.PROC_REQUEST), true, false, false, this, null);
                            waitMenu.BuyItem((APvDZ_ITEM)i, callback);
                        }
@@ -735,11 +728,11 @@ public class LevelSelectMenu : CurrencyMenu
 
     protected void OnChangeCoins(int value)
     {
-        int __sales = Upgrade.GetShopEnabledSpecCount(value) + 
+        int sales = Upgrade.GetShopEnabledSpecCount(value) + 
             Upgrade.GetShopEnabledPlantCount(value);
 
-        shopCount.transform.parent.gameObject.SetActive(__sales > 0);
-        shopCount.text = __sales.ToString();
+        shopCount.transform.parent.gameObject.SetActive(sales > 0);
+        shopCount.text = sales.ToString();
     }
 
     private void OnFBChangeState(RequestsServer.STATE state)
@@ -749,17 +742,17 @@ public class LevelSelectMenu : CurrencyMenu
         // shrinks, and it needs at least one entry.
         if (friendAvatars.Length < records.Length)
         {
-            List<FriendAvatar> _newAvatars = new List<FriendAvatar>(friendAvatars);
-            int _diff = records.Length - friendAvatars.Length;
-            for (int i = 0; i < _diff; i++)
+            List<FriendAvatar> newAvatars = new List<FriendAvatar>(friendAvatars);
+            int diff = records.Length - friendAvatars.Length;
+            for (int i = 0; i < diff; i++)
             {
                 FriendAvatar newAvatar = (FriendAvatar)Instantiate(friendAvatars[0]);
                 newAvatar.rectTransform.parent = friendAvatars[0].rectTransform.parent;
                 newAvatar.rectTransform.localScale = friendAvatars[0].rectTransform.localScale;
                 newAvatar.rectTransform.position = friendAvatars[0].rectTransform.position;
-                _newAvatars.Add(newAvatar);
+                newAvatars.Add(newAvatar);
             }
-            friendAvatars = _newAvatars.ToArray();
+            friendAvatars = newAvatars.ToArray();
         }
 
         // Each pass moves the current first child to one slot earlier than before. This reverses
@@ -769,7 +762,7 @@ public class LevelSelectMenu : CurrencyMenu
             friendAvatars[0].rectTransform.parent.GetChild(0).SetSiblingIndex(friendAvatars[0].rectTransform.parent.childCount - 1 - i);
         }
         
-        Dictionary<int, int> _indexes = new Dictionary<int, int>();
+        Dictionary<int, int> indexes = new Dictionary<int, int>();
         
         for (int i = 0; i < friendAvatars.Length; i++)
         {
@@ -778,11 +771,11 @@ public class LevelSelectMenu : CurrencyMenu
                 // Avatars are counted per level. The count starts at 1 on the player's own level,
                 // so the player takes the first slot. Two friends there get slots 1 and 2, and a
                 // third is hidden.
-                if (_indexes.ContainsKey(records[i].place)) _indexes[records[i].place]++;
-                else _indexes.Add(records[i].place, 
+                if (indexes.ContainsKey(records[i].place)) indexes[records[i].place]++;
+                else indexes.Add(records[i].place, 
                     GameLogic.locationNumber * 30 + GameLogic.levelNumber == records[i].place ? 1 : 0);
 
-                if (_indexes[records[i].place] >= 3)
+                if (indexes[records[i].place] >= 3)
                 {
                     friendAvatars[i].gameObject.SetActive(false);
                 }
@@ -791,19 +784,18 @@ public class LevelSelectMenu : CurrencyMenu
                     friendAvatars[i].gameObject.SetActive(true);
 
                     friendAvatars[i].image.texture = records[i].avatar;
-                    RectTransform __rect = friendAvatars[i].rectTransform;
                     // place is used directly as a button index, so it must be below
                     // buttons.Length.
-                    Vector2 __candidateAnchor = buttons[records[i].place].GetComponent<RectTransform>().anchorMax;
-                    friendAvatars[i].rectTransform.anchorMax = __candidateAnchor;
-                    __rect.anchorMin = __candidateAnchor;
+                    Vector2 placeAnchor = buttons[records[i].place].GetComponent<RectTransform>().anchorMax;
+                    friendAvatars[i].rectTransform.anchorMax = placeAnchor;
+                    friendAvatars[i].rectTransform.anchorMin = placeAnchor;
                     friendAvatars[i].rectTransform.anchoredPosition = Vector2.zero;
 
                     // Each extra avatar on a level shifts 0.1 diagonally. Only the first avatar on
                     // a level shows the arrow.
-                    friendAvatars[i].rectTransform.position += new Vector3(1, 1, 0) * _indexes[records[i].place] * 0.1f;
+                    friendAvatars[i].rectTransform.position += new Vector3(1, 1, 0) * indexes[records[i].place] * 0.1f;
 
-                    friendAvatars[i].arrow.SetActive(_indexes[records[i].place] == 0);
+                    friendAvatars[i].arrow.SetActive(indexes[records[i].place] == 0);
                 }
             }
             else
