@@ -35,14 +35,13 @@ public class AdditionalLifeMenu : BaseMenu
 			{
 				if (index == 1)
 				{
-					System.Action<bool, int> callback = (bool success, int value) =>
+					System.Action<bool, int> callback = (bool success, int item) =>
 					{
 						if (success == true)
 						{
 							waitMenu.SetActive(false);
-							// Medal items start at 18, so value 18 maps to MEDAL_PRICE[0].
-							int val = (int)CONST.MEDAL_PRICE[value - 18];
-							Upgrade.AddMedals(val);
+							// Medal items start at MEDAL_1, so MEDAL_1 maps to MEDAL_PRICE[0].
+							Upgrade.AddMedals(CONST.MEDAL_PRICE[item - (int)APvDZ_ITEM.MEDAL_1]);
 							// Bought medals are added first, then one is spent on the continue.
 							Upgrade.SpendMedals(1);
 							ApplicationStatistics.BoughtContinue("Shop", GameLogic.levelLocationNumber);

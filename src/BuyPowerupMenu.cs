@@ -29,10 +29,10 @@ public class BuyPowerupMenu : BaseMenu
 		{
 			// Powerup shop entries start at 14, two per group. For example, _startIndex 1 reads
 			// entries 16 and 17.
-			var popUp = ShopDesc.list[14 + i + _startIndex * 2].description[(int)Localization_APvDZ.language].Split('\n');
+			var popUp = ShopDesc.list[(int)SHOP_ITEM.FIRS_AID + i + _startIndex * 2].description[(int)Localization_APvDZ.language].Split('\n');
 			slots[i].caption.text = popUp[0];
 			slots[i].description.text = popUp[1];
-			slots[i].price.text = ShopDesc.list[14 + i + _startIndex * 2].price;
+			slots[i].price.text = ShopDesc.list[(int)SHOP_ITEM.FIRS_AID + i + _startIndex * 2].price;
 			slots[i].icon.sprite = powerupSprites[i + _startIndex * 2];
 		}
 
@@ -55,11 +55,11 @@ public class BuyPowerupMenu : BaseMenu
 
     private bool _BuyPowerup(int value)
     {
-        int price = (int)CONST.PRICE_SPEC[value];
+        int price = CONST.PRICE_SPEC[value];
         if (Upgrade.SpendCoins(price))
         {
             for (int i = 0; i < 3; i++)
-                Upgrade.AddSpec(i, (int)CONST.POWERUP_ADD_COUNT[i * 7 + value]);
+                Upgrade.AddSpec(i, CONST.POWERUP_ADD_COUNT[i * 7 + value]);
             // The menu closes itself only when a caller waits for the result.
             if (_callback != null)
             {
@@ -74,7 +74,7 @@ public class BuyPowerupMenu : BaseMenu
     private void BuyPowerup(int value)
     {
         if (!_BuyPowerup(value))
-            BuyPlantOrPowerup(value, (int)CONST.PRICE_SPEC[value], _BuyPowerup);
+            BuyPlantOrPowerup(value, CONST.PRICE_SPEC[value], _BuyPowerup);
     }
 
 	private void BuyPlantOrPowerup(int value, int price, Func<int, bool> buyFunc)
@@ -90,15 +90,14 @@ public class BuyPowerupMenu : BaseMenu
 				{
 					if (ok)
 					{
-						System.Action<bool, int> callback = (bool success, int value1) =>
+						System.Action<bool, int> callback = (bool success, int item) =>
 						{
 							if (success == true)
 							{
 								waitMenu.SetActive(false);
 								// The purchase result indexes PRICE_COINS again to credit the
 								// coins.
-								int val = (int)CONST.PRICE_COINS[value1];
-								Upgrade.AddCoins(val);
+								Upgrade.AddCoins(CONST.PRICE_COINS[item]);
                                 // The result is ignored. If coins are still short, nothing further
                                 // happens.
                                 buyFunc(value);

@@ -290,7 +290,7 @@ public class HotDealMenu : BaseMenu
 
     public void Buy()
     {
-        System.Action<bool, int> callback = (result, value1) =>
+        System.Action<bool, int> callback = (result, item) =>
         {
             if (_discount != null)
             {
@@ -331,7 +331,7 @@ public class HotDealMenu : BaseMenu
                     false,
                     true, false,
                     this,
-                    result1 =>
+                    answer =>
                     {
                         // Проверить, меню открыто как попап, или вызвано как сабменю
                         if (_backMenu != null)
@@ -369,7 +369,7 @@ public class HotDealMenu : BaseMenu
                 waitMenu.BuyItem(APvDZ_ITEM.DISCOUNT_PACK, callback);
                 break;
             case Discount.TYPE.COINS:
-                waitMenu.BuyItem((APvDZ_ITEM)(APvDZ_ITEM.COINS_50K + _discount.slots[0].description), callback);
+                waitMenu.BuyItem(APvDZ_ITEM.COINS_50K + _discount.slots[0].description, callback);
                 break;
         }
     }

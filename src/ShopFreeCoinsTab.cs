@@ -16,12 +16,12 @@ public class ShopFreeCoinsTab : MonoBehaviour
         {
             ShopCoinsSlot slot = slots[i];
 
-            string[] parts = ShopDesc.list[21 + i].
+            string[] parts = ShopDesc.list[(int)SHOP_ITEM.COINS_10 + i].
                 description[(int)Localization_APvDZ.language].Split(new char[] { '\n' });
 
             slot.caption.text = parts[0];
             slot.description[0].text = parts[1];
-            slot.price.text = ShopDesc.list[21 + i].price;
+            slot.price.text = ShopDesc.list[(int)SHOP_ITEM.COINS_10 + i].price;
         }
     }
 

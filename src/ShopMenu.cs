@@ -134,7 +134,7 @@ public class ShopMenu : CurrencyMenu
 
                 int indexLine = Mathf.Min(Mathf.Max(index - 1, 0), 1);
 
-                int answerIndex = 0 + value * 2 + indexLine;
+                int answerIndex = value * 2 + indexLine;
 
                 String[] parts = ShopDesc.list[answerIndex].description[( int) Localization_APvDZ.language].Split(new char[]{'\n'});
 
@@ -227,7 +227,7 @@ public class ShopMenu : CurrencyMenu
                 Upgrade.AddSpec(i, CONST.POWERUP_ADD_COUNT[i * 7 + value]);
             }
 
-            int answerIndex = 14 + value;
+            int answerIndex = (int)SHOP_ITEM.FIRS_AID + value;
             String[] parts = ShopDesc.list[answerIndex].description[(int) Localization_APvDZ.language].Split(new char[]{'\n'});
 
             successMenu.Show(parts[0], parts[1], this, SuccessMenu.SUCCESS_TYPE.POWERUPS, 
@@ -270,7 +270,7 @@ public class ShopMenu : CurrencyMenu
                     // Вывести сообщение с рекомендацией о покупке монет
                     waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.NOT_ENOUGH_CAPTION),
                         parts[0] + lack + parts[1] + "\n" +
-                        parts[2] + (CONST.PRICE_COINS[i]) + parts[3],
+                        parts[2] + CONST.PRICE_COINS[i] + parts[3],
                         false,
                         true, true,
                         this,
@@ -279,12 +279,11 @@ public class ShopMenu : CurrencyMenu
                         {
                             if (ok)
                             {
-                                System.Action<bool, int> callback = (result, value1) =>
+                                System.Action<bool, int> callback = (result, item) =>
                                 {
                                     if (result)
                                     {
-                                        int price1 = CONST.PRICE_COINS[value1];
-                                        Upgrade.AddCoins(price1);
+                                        Upgrade.AddCoins(CONST.PRICE_COINS[item]);
                                         buyFunc(value);
                                     }
                                     else
@@ -295,7 +294,7 @@ public class ShopMenu : CurrencyMenu
                                             false, true,
                                             false,
                                             this,
-                                            result1 => { OpenTab(backTab); });
+                                            answer => { OpenTab(backTab); });
                                     }
                                 };
 
@@ -374,7 +373,7 @@ public class ShopMenu : CurrencyMenu
 
     private void Buy(int value, BUY_TYPE type)
     {
-        Action<bool, int> callback = (success, value1) =>
+        Action<bool, int> callback = (success, item) =>
         {
             int answerIndex = 0;
             SuccessMenu.SUCCESS_TYPE t = SuccessMenu.SUCCESS_TYPE.UNKNOWN;
@@ -384,7 +383,7 @@ public class ShopMenu : CurrencyMenu
             switch (type)
             {
                 case BUY_TYPE.COINS:
-                    answerIndex = 21 + value;
+                    answerIndex = (int)SHOP_ITEM.COINS_10 + value;
                     t = SuccessMenu.SUCCESS_TYPE.COINS;
                     int coins = CONST.PRICE_COINS[value];
                     if (success)
@@ -396,10 +395,10 @@ public class ShopMenu : CurrencyMenu
                 case BUY_TYPE.MEDALS:
                     answerIndex = 31 + value;
                     t = SuccessMenu.SUCCESS_TYPE.MEDALS;
-                    int price = CONST.MEDAL_PRICE[value];
+                    int medals = CONST.MEDAL_PRICE[value];
                     if (success)
                     {
-                        Upgrade.AddMedals(price);
+                        Upgrade.AddMedals(medals);
                     }
                     backTab = 3;
                     break;
@@ -444,7 +443,7 @@ public class ShopMenu : CurrencyMenu
                 waitMenu.BuyItem((APvDZ_ITEM)value, callback);
                 break;
             case BUY_TYPE.MEDALS:
-                waitMenu.BuyItem((APvDZ_ITEM)(value + APvDZ_ITEM.MEDAL_1), callback);
+                waitMenu.BuyItem(value + APvDZ_ITEM.MEDAL_1, callback);
                 break;
             case BUY_TYPE.COINS_DOUBLE:
                 waitMenu.BuyItem(APvDZ_ITEM.DOUBLE, callback);
@@ -507,7 +506,7 @@ public class ShopMenu : CurrencyMenu
                 false, true,
                 false,
                 null,
-                result1 => { });
+                answer => { });
             return;
         }
 
@@ -540,7 +539,7 @@ public class ShopMenu : CurrencyMenu
                 false, true,
                 false,
                 null,
-                result1 => { });
+                answer => { });
             return;
         }
 
@@ -575,7 +574,7 @@ public class ShopMenu : CurrencyMenu
                 false, true,
                 false,
                 null,
-                result1 => { });
+                answer => { });
             return;
         }
 

@@ -11,7 +11,7 @@ public class ShopPowerupsTab : MonoBehaviour
 		for (int i = 0; i < slots.Length; i++)
 		{
 			ShopPowerupsSlot slot = slots[i];
-			string[] parts = ShopDesc.list[14 + i].description[(int)Localization_APvDZ.language].Split('\n');
+			string[] parts = ShopDesc.list[(int)SHOP_ITEM.FIRS_AID + i].description[(int)Localization_APvDZ.language].Split('\n');
 			slot.caption.text = parts[0];
 			slot.description[0].text = parts[1];
 			// An icon for each of the three powerups the offer holds.

@@ -52,11 +52,11 @@ public class WinLoseMenu : BaseMenu {
         if (_points >= CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 2]) {
             _starCount = 3.25f;
         } else if (_points >= CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 1]) {
-            _starCount = 2 + (float)(_points - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 1]) / (float)(CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 2] - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 1]);
+            _starCount = 2 + (_points - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 1]) / (CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 2] - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 1]);
         } else if (_points >= CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 0]) {
-            _starCount = 1 + (float)(_points - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 0]) / (float)(CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 1] - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 0]);
+            _starCount = 1 + (_points - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 0]) / (CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 1] - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 0]);
         } else {
-            _starCount = (float)_points / (float)CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 0];
+            _starCount = _points / CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, 0];
         }
         if (stars != null && stars.Length == 3) {
             for (int i = 0; i < 3; ++i) {
@@ -266,9 +266,9 @@ public class WinLoseMenu : BaseMenu {
 
     private void OpenShopOffer(SHOP_ITEM offerIndex) {
         shopMenu.OpenWithBack(this);
-        if ((int)offerIndex >= 14 && (int)offerIndex <= 20) {
+        if (offerIndex >= SHOP_ITEM.FIRS_AID && (int)offerIndex <= 20) {
             shopMenu.OpenTab(1);
-            int id = ((int)offerIndex) - 14;
+            int id = offerIndex - SHOP_ITEM.FIRS_AID;
             shopMenu.shopPowerupsTab.Foldout(id);
             shopMenu.scrollRects[1].verticalNormalizedPosition = new float[] { 0.49f, 0.235f, 1, 0.745f, 0, 0, 0 }[id];
         } else {
@@ -358,7 +358,7 @@ public class WinLoseMenu : BaseMenu {
                     coinsCount.text = _coins + "";
                     if (stars != null && stars.Length == 3) {
                         for (int i = 0; i < 3; ++i) {
-                            stars[i].fillAmount = i > 0 ? ((float)_points - (float)CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, i - 1]) / (CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, i] - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, i - 1]) : (float)_points / (float)CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, i];
+                            stars[i].fillAmount = i > 0 ? (_points - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, i - 1]) / (CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, i] - CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, i - 1]) : _points / CONST.STAR_PRICE[GameLogic.locationNumber, GameLogic.levelNumber, i];
                             //Preventing first star from too small value (first star may have too small amount of points)
                             float level = _starCount - i;
                             if (i < _starCount) {
@@ -553,20 +553,20 @@ public class WinLoseMenu : BaseMenu {
                               },
                               (index) => {
                                   if (index == 1) {
-                                      Action<bool, int> callBack = (success, value1) => {
+                                      Action<bool, int> callback = (success, item) => {
                                             if (success) {
-                                                int medalCount = CONST.MEDAL_PRICE[value1 - 18];
+                                                int medalCount = CONST.MEDAL_PRICE[item - (int)APvDZ_ITEM.MEDAL_1];
                                                 Upgrade.AddMedals(medalCount - 2);
                                                 Upgrade.SetMaxLifes();
                                                 _RestartLevel(win);
                                             } else {
-                                                waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.PROC_FAIL), LocalizedTexts.GetValue(TEXT_ID.PROC_REQUEST_FAIL), false, true, false, this, (result1) => {
+                                                waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.PROC_FAIL), LocalizedTexts.GetValue(TEXT_ID.PROC_REQUEST_FAIL), false, true, false, this, (answer) => {
                                                     _RestartLevel(win);
                                                 });
                                             }
                                       };
                                       waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.PROC_WAIT), LocalizedTexts.GetValue(TEXT_ID.PROC_REQUEST), true, false, false, this, null);
-                                      waitMenu.BuyItem(APvDZ_ITEM.STACK, callBack);
+                                      waitMenu.BuyItem(APvDZ_ITEM.STACK, callback);
                                   } else {
                                       _RestartLevel(win);
                                   }
@@ -632,7 +632,7 @@ public class WinLoseMenu : BaseMenu {
 
             
             Upgrade.SetValue((UPGRADE_ENTITY)value, 2);
-            int number = 0 + value * 2 + 1;
+            int number = value * 2 + 1;
             string[] desc = ShopDesc.list[number].description[(int)Localization_APvDZ.language].Split('\n');
             successMenu.Show(desc[0], desc[1], this, SuccessMenu.SUCCESS_TYPE.PLANTS, (int)ShopPlantsTab.adapter[value], (result)=> {
                 GoToMap();
@@ -665,24 +665,23 @@ public class WinLoseMenu : BaseMenu {
                         {
                             if (ok)
                             {
-                                Action<bool, int> callBack = (success, value1) =>
+                                Action<bool, int> callback = (success, item) =>
                                 {
                                     if (success)
                                     {
                                         waitMenu.SetActive(false);
-                                        int medalCount = CONST.PRICE_COINS[value1];
-                                        Upgrade.AddCoins(medalCount);
+                                        Upgrade.AddCoins(CONST.PRICE_COINS[item]);
                                         buyFunc(value, price);
                                     }
                                     else
                                     {
-                                        waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.PROC_FAIL), LocalizedTexts.GetValue(TEXT_ID.PROC_REQUEST_FAIL), false, true, false, this, (result1) => {
+                                        waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.PROC_FAIL), LocalizedTexts.GetValue(TEXT_ID.PROC_REQUEST_FAIL), false, true, false, this, (answer) => {
                                             failed();
                                         });
                                     }
                                 };
                                 waitMenu.Show(LocalizedTexts.GetValue(TEXT_ID.PROC_WAIT), LocalizedTexts.GetValue(TEXT_ID.PROC_REQUEST), true, false, false, this, null);
-                                waitMenu.BuyItem((APvDZ_ITEM)i, callBack);
+                                waitMenu.BuyItem((APvDZ_ITEM)i, callback);
 
                             }
                             else
