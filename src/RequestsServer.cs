@@ -28,7 +28,7 @@ public class RequestsServer : Singleton<RequestsServer> {
 	private Dictionary<long, UserData> _userDatas = new Dictionary<long, UserData>();
 	
 	public void Start() {
-		Start1();
+		StartSessions();
 		Login();
 	}
 	
@@ -248,7 +248,7 @@ public class RequestsServer : Singleton<RequestsServer> {
 		}
 	}
 	
-	public void Start1() {
+	public void StartSessions() {
 		if(!string.IsNullOrEmpty(APvDZ_Platform.google_accountid))
 			GoogleAnalytics.StartSession();
 		if(!string.IsNullOrEmpty(APvDZ_Platform.flurry_key))
