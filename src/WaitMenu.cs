@@ -6,9 +6,9 @@ public class WaitMenu : BaseMenu
 {
 	public Text caption;
 	public Text text;
-	public GameObject a; // picture or spinner
-	public GameObject b; // dismiss button, answers false
-	public GameObject c; // accept button, answers true
+	public GameObject picture; // picture or spinner
+	public GameObject dismissButton; // answers false
+	public GameObject acceptButton; // answers true
 	public Image camoline;
 
 	private Action<bool> _callback;
@@ -22,13 +22,13 @@ public class WaitMenu : BaseMenu
 		}
 	}
 
-	public void Show(string caption, string text, bool a, bool b, bool c, BaseMenu backMenu, Action<bool> callback = null)
+	public void Show(string caption, string text, bool showPicture, bool showDismiss, bool showAccept, BaseMenu backMenu, Action<bool> callback = null)
 	{
 		this.caption.text = caption;
 		this.text.text = text;
-		this.a.SetActive(a);
-		this.b.SetActive(b);
-		this.c.SetActive(c);
+		picture.SetActive(showPicture);
+		dismissButton.SetActive(showDismiss);
+		acceptButton.SetActive(showAccept);
 		_callback = callback;
 		OpenWithBack(backMenu);
 	}
@@ -45,7 +45,7 @@ public class WaitMenu : BaseMenu
 	public override void ClickBackButton()
 	{
 		// Back dismisses a question or message; a "please wait" ignores it.
-		if (b.activeSelf || c.activeSelf)
+		if (dismissButton.activeSelf || acceptButton.activeSelf)
 			Answer(false);
 	}
 

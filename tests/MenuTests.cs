@@ -63,7 +63,7 @@ public class MenuTests
 		Action<bool> record = r => answers.Add(r + " " + wait.gameObject.activeSelf + " " + (BaseMenu.activeMenu == main));
 
 		wait.Show("Buy?", "For coins", false, true, true, main, record);
-		Assert.True(wait.b.activeSelf && wait.c.activeSelf && !wait.a.activeSelf);
+		Assert.True(wait.dismissButton.activeSelf && wait.acceptButton.activeSelf && !wait.picture.activeSelf);
 		wait.Answer(true);
 
 		// "Please wait" ignores the back key; a question takes it as "no".
