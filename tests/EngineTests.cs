@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs K1-K6 and K8-K11: the small components, each run through the engine stand-in's frames.
+// The small components, each run through the engine stand-in's frames.
 public class EngineTests
 {
 	public EngineTests()
@@ -15,7 +15,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K1_AlignRotateKeepsItsWorldRotationWhenTheParentTurns()
+	public void AlignRotateKeepsItsWorldRotationWhenTheParentTurns()
 	{
 		var parent = new GameObject("parent");
 		var child = new GameObject("child");
@@ -30,7 +30,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K2_AnimationRandomSetsSpeedAndPhase()
+	public void AnimationRandomSetsSpeedAndPhase()
 	{
 		var go = new GameObject("anim");
 		go.SetActive(false);
@@ -57,7 +57,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K3_ContentSizeFitterSizesItsTargetToTheContent()
+	public void ContentSizeFitterSizesItsTargetToTheContent()
 	{
 		var content = new GameObject("content");
 		var rect = content.AddComponent<RectTransform>();
@@ -75,7 +75,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K4_InvisibleImageTakesRaycastsAndNoRaycastImagesLetThemThrough()
+	public void InvisibleImageTakesRaycastsAndNoRaycastImagesLetThemThrough()
 	{
 		var invisible = new GameObject("invisible").AddComponent<ImageInvisible>();
 		var noRaycast = new GameObject("noRaycast").AddComponent<ImageNoRaycast>();
@@ -90,7 +90,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K5_SkewWobblesItsMesh()
+	public void SkewWobblesItsMesh()
 	{
 		var go = new GameObject("skew");
 		var filter = go.AddComponent<MeshFilter>();
@@ -108,7 +108,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K6_SkyFloatsOnACircleAboveItsStart()
+	public void SkyFloatsOnACircleAboveItsStart()
 	{
 		var go = new GameObject("sky");
 		go.transform.position = new Vector3(1, 2, 3);
@@ -124,7 +124,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K8_ZeroZedKeepsZAtZero()
+	public void ZeroZedKeepsZAtZero()
 	{
 		var go = new GameObject("zero");
 		go.transform.position = new Vector3(1, 2, 5);
@@ -137,7 +137,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K9_TestFPSSwitchesItsTwoObjectsOnEachTouch()
+	public void TestFPSSwitchesItsTwoObjectsOnEachTouch()
 	{
 		var a = new GameObject("a");
 		var b = new GameObject("b");
@@ -157,7 +157,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K10_ToggleOnlyLeftHoversOnlyFromTheLeftButton()
+	public void ToggleOnlyLeftHoversOnlyFromTheLeftButton()
 	{
 		var toggle = new GameObject("toggle").AddComponent<ToggleOnlyLeft>();
 		Host.Frame();
@@ -172,7 +172,7 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void K11_HelloTestGreetsThenLogsEachFramesTime()
+	public void HelloTestGreetsThenLogsEachFramesTime()
 	{
 		new GameObject("hello").AddComponent<HelloTest>();
 		Host.deltaTime = 0.1f;

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 5: one test per menu job of JOBS.md, on the scenes SceneBuilder builds.
+// One test per menu job, on the scenes SceneBuilder builds.
 public class JobTests : IDisposable
 {
 	public JobTests()
@@ -60,7 +60,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void M1_MapShowsProgress()
+	public void MapShowsProgress()
 	{
 		Won(0, 0, 2000);
 		for (int i = 1; i < 10; i++) Won(0, i, 1000 + 100 * i);
@@ -85,7 +85,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void M2_WinWalksOnAndUnlocksLocation()
+	public void WinWalksOnAndUnlocksLocation()
 	{
 		for (int i = 0; i < 29; i++) Won(0, i, 2000 + 200 * i);
 		APvDZ_Progress.newAchievements.Clear();
@@ -115,7 +115,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void M3_UnlockLocationForCoins()
+	public void UnlockLocationForCoins()
 	{
 		Load("interface", 2);
 		LevelSelectMenu map = Menu<LevelSelectMenu>();
@@ -140,7 +140,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void M4_RefillLivesWithBoughtMedals()
+	public void RefillLivesWithBoughtMedals()
 	{
 		for (int i = 0; i < 3; i++) Upgrade.SpendLife();
 		Upgrade.AddMedals(1);
@@ -158,7 +158,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void M5_ShopHotDealAndBackToMainMenu()
+	public void ShopHotDealAndBackToMainMenu()
 	{
 		PlayerPrefs.SetString("DiscountNext", "0");
 		Load("interface", 2);
@@ -185,7 +185,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void S1_ShopOpensWithBadgesAndTabs()
+	public void ShopOpensWithBadgesAndTabs()
 	{
 		Upgrade.AddCoins(600);
 		PlayerPrefs.SetString("DiscountNext", "0");
@@ -221,7 +221,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void S2_BuyPlantForCoinsOrOfferCoins()
+	public void BuyPlantForCoinsOrOfferCoins()
 	{
 		Upgrade.AddCoins(600);
 		Load("interface");
@@ -250,7 +250,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void S3_BuyPowerupOffer()
+	public void BuyPowerupOffer()
 	{
 		Upgrade.AddCoins(2500);
 		Load("interface");
@@ -265,7 +265,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void S4_BuyForMoneyThroughTheStore()
+	public void BuyForMoneyThroughTheStore()
 	{
 		Load("interface");
 		ShopMenu shop = Menu<ShopMenu>();
@@ -289,7 +289,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void S6_ResetProgress()
+	public void ResetProgress()
 	{
 		Upgrade.AddCoins(900);
 		Upgrade.SetValue(UPGRADE_ENTITY.CORN, 2);
@@ -306,7 +306,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void S7_CountersFollowChanges()
+	public void CountersFollowChanges()
 	{
 		Load("interface", 2);
 		LevelSelectMenu map = Menu<LevelSelectMenu>();
@@ -325,7 +325,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void L1_BuyPowerupDuringLevel()
+	public void BuyPowerupDuringLevel()
 	{
 		Upgrade.AddCoins(700);
 		Load(SceneBuilder.Level);
@@ -346,7 +346,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void L2_ContinueForMedalOrLoseOnTimeout()
+	public void ContinueForMedalOrLoseOnTimeout()
 	{
 		Upgrade.AddMedals(1);
 		Load(SceneBuilder.Level);
@@ -367,7 +367,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void L3_ResultCountsUp()
+	public void ResultCountsUp()
 	{
 		Upgrade.doubleCoins = true;
 		Won(0, 5, 1000);
@@ -389,7 +389,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void L4_AfterResultRestartOrTemporaryUpgrade()
+	public void AfterResultRestartOrTemporaryUpgrade()
 	{
 		Won(0, 5, 2000);
 		Finish(0, 6, 2000, 10, true);
@@ -419,7 +419,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void L4_OfferAfterLossesShopAndFreeCoins()
+	public void OfferAfterLossesShopAndFreeCoins()
 	{
 		Won(0, 10, 2000);
 		WinLoseMenu.loseCount = 1;
@@ -442,7 +442,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void L5_AchievementsOneAfterAnother()
+	public void AchievementsOneAfterAnother()
 	{
 		Upgrade.AddDamage();
 		Finish(0, 0, 1200, 0, true);
@@ -459,7 +459,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void H1_HotDealShownAndBought()
+	public void HotDealShownAndBought()
 	{
 		PlayerPrefs.SetString("DiscountNext", "0");
 		Discount.StartNext();
@@ -488,7 +488,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void A1_AchievementsListAndAdsCounter()
+	public void AchievementsListAndAdsCounter()
 	{
 		for (int i = 0; i < 20; i++) Won(0, i, 1500);
 		for (int i = 0; i < 10; i++) Won(1, i, 1500);
@@ -514,7 +514,7 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void E1_QuitFromExitMenu()
+	public void QuitFromExitMenu()
 	{
 		Load("interface");
 		Host.Back();

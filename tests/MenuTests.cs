@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: the menu rules, WaitMenu's answers and fallbacks, GetMenu, and jobs K7 and K12.
+// The menu rules, WaitMenu's answers and fallbacks, the slow effect and the collision test script.
 public class MenuTests
 {
 	public MenuTests()
@@ -99,7 +99,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void K7_SlowPlaysItsFourFrameSheet()
+	public void SlowPlaysItsFourFrameSheet()
 	{
 		Slow slow = Slow.Show(new Vector3(1, 2, 0));
 		Assert.NotSame(Prefabs.slow, slow);
@@ -115,7 +115,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void K12_TestLogsWhereEachSegmentEntersTheBox()
+	public void TestLogsWhereEachSegmentEntersTheBox()
 	{
 		new GameObject("test").AddComponent<Test>();
 		Host.Frame();

@@ -10,7 +10,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: the online jobs O1–O4, M6, S5 and A2 through the example's scene, with the game's server stand-in on a
+// The online jobs, friends on the map, free coins and posts through the example's scene, with the game's server stand-in on a
 // free loopback port. The game's requests keep their host names and reach it through the http_proxy setting.
 public class OnlineTests : IDisposable
 {
@@ -80,7 +80,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void O1_ConnectSeeAFriendsScoreDisconnectAndNoConnection()
+	public void ConnectSeeAFriendsScoreDisconnectAndNoConnection()
 	{
 		Player(100002, "00-04", 1500);
 		APvDZ_Progress.SetLevelPoints(0, 4, 900);
@@ -114,7 +114,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void O2_InvitedFriendsGiveLivesBackOnce()
+	public void InvitedFriendsGiveLivesBackOnce()
 	{
 		Start();
 		for (int i = 0; i < 3; i++)
@@ -129,7 +129,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void O3_NotificationsScheduledInTheBackgroundAndCancelledOnReturn()
+	public void NotificationsScheduledInTheBackgroundAndCancelledOnReturn()
 	{
 		Start();
 		Upgrade.SpendLife();
@@ -144,7 +144,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void O4_ConsumableCountsOnlyWhenTheServerValidatesIt()
+	public void ConsumableCountsOnlyWhenTheServerValidatesIt()
 	{
 		// A Google Play build (a placeholder, not a key): consumables are validated by the game's server.
 		APvDZ_Platform.publicKey = "test";
@@ -196,7 +196,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void M6_FriendsAvatarsOnTheirFurthestLevels()
+	public void FriendsAvatarsOnTheirFurthestLevels()
 	{
 		Player(100002, "00-04", 1500);
 		Player(100003, "01-02", 700);
@@ -215,7 +215,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void S5_LikeFollowAndAdvertRewardedOnce()
+	public void LikeFollowAndAdvertRewardedOnce()
 	{
 		Account(false);
 		Start();
@@ -248,7 +248,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void A2_AchievementPostedAndRecorded()
+	public void AchievementPostedAndRecorded()
 	{
 		Start();
 		AchievementsSlot slot = MenuController.GetMenu<AchievementsMenu>().achievementsTab.slots[1];

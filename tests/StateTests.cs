@@ -4,7 +4,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The game's state and data (issue 3): Upgrade, APvDZ_Progress, GameLogic and Discount over PlayerPrefs.
+// The game's state and data: Upgrade, APvDZ_Progress, GameLogic and Discount over PlayerPrefs.
 public class StateTests
 {
 	public StateTests()
